@@ -1,0 +1,16 @@
+using Tekla.Technology.Messaging.Interfaces;
+using System;
+
+namespace Tekla.DataSharing.DataTransfer
+{
+  /// <summary>
+  /// base interface for all transfer objects
+  /// </summary>
+  public interface IBaseObject
+  {
+    /// <summary>
+    /// Unique identifier
+    /// </summary>
+    Guid Id { get; set; }
+  }
+}

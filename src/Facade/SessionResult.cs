@@ -1,0 +1,7 @@
+namespace Tekla.DataSharing.Facade
+{
+    public class SessionResult : Result, ISessionResult
+    {
+        public IUser User { get; internal set; }
+    }
+}

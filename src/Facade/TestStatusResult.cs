@@ -1,0 +1,32 @@
+using System;
+
+namespace Tekla.DataSharing.Facade
+{
+    public class TestStatusResult : Result, ITestStatusResult
+    {
+        /// <summary>
+        /// The result gets its own fresh Id, separate from TestId, which must not be empty.
+        /// </summary>
+        public TestStatusResult(Guid testId) : base(Guid.NewGuid())
+        {
+            if (testId == Guid.Empty)
+            {
+                throw new ArgumentNullException("testId");
+            }
+            TestId = testId;
+        }
+
+        public Guid TestId { get; set; }
+        public string TestName { get; set; }
+        public string TestDescription { get; set; }
+
+        public bool IsRunning { get; set; }
+        public DateTime StartTimeUtc { get; set; }
+        public DateTime StopTimeUtc { get; set; }
+        public TimeSpan TestTimeRemaining { get; set; }
+
+        public int ErrorsCount { get; set; }
+        public int WarningsCount { get; set; }
+        public string TestResults { get; set; }
+    }
+}
