@@ -68,6 +68,6 @@ namespace Tekla.DataSharing.DataTransfer
         /// <summary>
         /// Alternative blob storage for the data content
         /// </summary>
-        public BlobStorage.BlobStorage AlternativeBlobStorage { get; set; }
+        public BlobStorage AlternativeBlobStorage { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-using Tekla.Technology.Messaging.Interfaces;
 using System;
 
 namespace Tekla.DataSharing.DataTransfer

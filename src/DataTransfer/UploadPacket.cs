@@ -2,7 +2,6 @@ namespace Tekla.DataSharing.DataTransfer
 {
     using System;
     using System.Collections.Generic;
-    using BlobStorage;
 
     /// <summary>
     /// Upload packet

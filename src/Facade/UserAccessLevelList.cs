@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Tekla.DataSharing.DataTransfer;
-using Tekla.Technology.Messaging.Interfaces;
 
 namespace Tekla.DataSharing.Facade
 {

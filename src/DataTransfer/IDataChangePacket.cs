@@ -1,0 +1,9 @@
+namespace Tekla.DataSharing.DataTransfer
+{
+    /// <summary>
+    /// Change packet
+    /// </summary>
+    public interface IDataChangePacket : IDataPacket
+    {
+    }
+}
