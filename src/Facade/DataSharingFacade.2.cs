@@ -6,16 +6,8 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using Tekla.DataSharing.BlobStorage;
-using Tekla.DataSharing.ContractBase;
 using Tekla.DataSharing.DataTransfer;
-using Tekla.DataSharing.DataTransfer.Commands;
-using Tekla.DataSharing.DataTransfer.CommandsOut;
-using Tekla.DataSharing.DataTransfer.Definitions;
-using Tekla.DataSharing.DataTransfer.Definitions.Messages;
-using Tekla.DataSharing.DataTransfer.Queries;
-using Tekla.DataSharing.DataTransfer.QueriesOut;
 using Tekla.Technology.Messaging;
-using Query = Tekla.DataSharing.DataTransfer.Query;
 
 namespace Tekla.DataSharing.Facade
 {
@@ -35,72 +27,9 @@ namespace Tekla.DataSharing.Facade
             CancellationToken cancellationToken,
             object userObject)
         {
-            var requestMessageId = Session.CreateGuid();
-
-            var changesQuery = new ListChangesForDataQuery(Session.LastSessionInfo, requestMessageId)
-            {
-                DataId = dataId,
-                BaselineDataVersionNumber = baselineDataVersionNumber
-            };
-
-            var useBlobStorageOverMessaging = new UseBlobStorageOverMessaging(Session.LastSessionInfo);
-            var getAccessTokenQuery = new GetBlobAccessTokenQuery(Session.LastSessionInfo, requestMessageId)
-            {
-                DownloadId = downloadId,
-                AccessLevel = AccessLevel.Downloader,
-                TimeoutMinutes = IDataSharingExtension.AccessTokenExpirationMinutes
-            };
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(command);
-            // The access token is requested before the change list, so a missing blob URI fails
-            // the download before any change data is fetched.
-            var getAccessTokenQueryResult = await SendQuery<GetBlobAccessTokenQueryResult>(getAccessTokenQuery, timeoutSeconds);
-            // A null token or URI means neither blob access nor the download set can be built, so
-            // this is treated as a configuration fault for the whole download.
-            if (getAccessTokenQueryResult.AccessToken == null
-                || getAccessTokenQueryResult.AccessToken.BlobAccessUri == null)
-                throw new ConfigurationException(command, string.Format("GetBlobAccessTokenQueryResult.AccessToken.BlobAccessUri not found, blob access unavailable for downloadId {0}", downloadId));
-
-            var blobDownloadDataAccess = new BlobDownloadDataAccess(getAccessTokenQueryResult.AccessToken.BlobAccessUri);
-            // The transfer function is picked once here: direct blob storage when the switch is
-            // enabled, otherwise packets travel over messaging through this facade. The blob
-            // access object is created either way, so the token check above always applies.
-            var downloadSet = new DownloadSet(
-                GetClientName(),
-                UserId,
-                requestMessageId,
-                downloadFolder,
-                packetDownloadedCallback,
-                useBlobStorageOverMessaging.IsEnabled
-                    ? BlobDownloadDataAccess.BlobStorageDownloadFunc(blobDownloadDataAccess)
-                    : BlobDownloadDataAccess.MessagingDownloadFunc(this),
-                BlobDownloadDataAccess.SetupPacketForDownload,
-                BlobDownloadDataAccess.CompleteDownload);
-
-            var changesQueryResult = await SendQuery<ListChangesForDataQueryResult>(changesQuery, timeoutSeconds);
-            downloadSet.DisplayDataName = changesQueryResult.DataName;
-            // Only packets named by change commands are added, so an empty change list yields no
-            // change packets.
-            foreach (var command1 in changesQueryResult.ChangeCommands) // no need to download a packet that doesn't exist
-                downloadSet.DataPackets.Add(new DataPacket { Id = command1.DataPacketId});
-            downloadSet.DataContentSynchronizationDisabled = changesQueryResult.DataContentSynchronizationDisabled;
-
-            // When content synchronization is disabled, no data content packet is ever added, even
-            // for the latest version.
-            if (!downloadSet.DataContentSynchronizationDisabled)
-            {
-                downloadSet.EnsureDataContentPacket();
-                // The full content packet is only worth fetching when the listed changes reach the
-                // latest available version; otherwise only the change packets are downloaded.
-                if (changesQueryResult.IsLatestAvailableDataVersion)
-                    downloadSet.DataPackets.Add(downloadSet.DataContentPacket);
-            }
-            // Folders are set after every packet has been added, so each packet, including the
-            // content packet, gets its folder.
-            downloadSet.SetDownloadFolders();
-
-            var result = await Session.Download(downloadSet, CreateLogWriter(Session.ProcessId), progress, userObject, cancellationToken);
-            return result;
+            var downloadSet = CreateDownloadSet(downloadId, dataId, DownloadMode.ChangePackets, downloadFolder, packetDownloadedCallback, progress, cancellationToken, userObject);
+            downloadSet.BaselineDataVersionNumber = baselineDataVersionNumber;
+            return await DownloadPacketContents(command, downloadSet).ConfigureAwait(false);
         }
 
         #endregion
@@ -114,25 +43,7 @@ namespace Tekla.DataSharing.Facade
             AccessLevel accessLevel,
             CancellationToken cancellationToken)
         {
-            var commandOut = new GrantDataAccessCommand(Session.LastSessionInfo)
-            {
-                DataId = dataId,
-                UserReference = new UserReferenceCommandValue(userReference),
-                AccessLevel = accessLevel
-            };
-
-            var queryOut = new GetDataAccessLevelQuery(Session.LastSessionInfo)
-            {
-                DataId = dataId,
-                UserReference = new UserReferenceCommandValue(userReference)
-            };
-
-            // Each access change sends a command and then queries the access level, so the caller
-            // gets the level as the server reports it after the change, not an echo of the
-            // request.
-            var timeoutSeconds = GetQueryTimeoutSeconds(command);
-            await SendCommand(commandOut);
-            return await SendQuery<GetDataAccessLevelQueryResult>(queryOut, timeoutSeconds);
+            return await ModifyDataAccess(command, dataId, userReference, accessLevel, cancellationToken).ConfigureAwait(false);
         }
 
         private async Task<IUserAccessResult> DenyDataAccess(
@@ -141,23 +52,7 @@ namespace Tekla.DataSharing.Facade
             IUserReference userReference,
             CancellationToken cancellationToken)
         {
-            var commandOut = new DenyDataAccessCommand(Session.LastSessionInfo)
-            {
-                DataId = dataId,
-                UserReference = new UserReferenceCommandValue(userReference)
-            };
-
-            var queryOut = new GetDataAccessLevelQuery(Session.LastSessionInfo)
-            {
-                DataId = dataId,
-                UserReference = new UserReferenceCommandValue(userReference)
-            };
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(command);
-            // The command is awaited before the query so the query cannot be answered with the
-            // level from before the deny.
-            await SendCommand(commandOut);
-            return await SendQuery<GetDataAccessLevelQueryResult>(queryOut, timeoutSeconds);
+            return await ModifyDataAccess(command, dataId, userReference, AccessLevel.AccessDenied, cancellationToken).ConfigureAwait(false);
         }
 
         private async Task<IUserAccessResult> RevokeDataAccess(
@@ -166,141 +61,54 @@ namespace Tekla.DataSharing.Facade
             IUserReference userReference,
             CancellationToken cancellationToken)
         {
-            var commandOut = new RevokeDataAccessCommand(Session.LastSessionInfo)
-            {
-                DataId = dataId,
-                UserReference = new UserReferenceCommandValue(userReference)
-            };
-
-            var queryOut = new GetDataAccessLevelQuery(Session.LastSessionInfo)
-            {
-                DataId = dataId,
-                UserReference = new UserReferenceCommandValue(userReference)
-            };
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(command);
-            // The command is awaited before the query so the query cannot be answered with the
-            // level from before the revoke.
-            await SendCommand(commandOut);
-            return await SendQuery<GetDataAccessLevelQueryResult>(queryOut, timeoutSeconds);
+            // NotDefined removes the user's entry.
+            return await ModifyDataAccess(command, dataId, userReference, AccessLevel.NotDefined, cancellationToken).ConfigureAwait(false);
         }
 
-        private async Task<IUserAccessListResult> ListDataUsers(
-            string command,
-            Guid dataId,
-            int skip,
-            int take,
-            CancellationToken cancellationToken)
+        /// <summary>
+        /// Sends the access change and returns the user's entry as the service holds it after the
+        /// change.
+        /// </summary>
+        private async Task<IUserAccessResult> ModifyDataAccess(string command, Guid dataId, IUserReference userReference, AccessLevel accessLevel, CancellationToken cancellationToken)
         {
-            var queryOut = new ListDataAccessUsersQuery(Session.LastSessionInfo)
+            var result = new UserAccessResult();
+            var queryOperationId = Guid.NewGuid();
+            try
             {
-                DataId = dataId,
-                Skip = skip,
-                Take = take
-            };
+                CheckFacadeStatus(result);
+                if (userReference == null)
+                {
+                    throw new ArgumentNullException("userReference");
+                }
 
-            var timeoutSeconds = GetQueryTimeoutSeconds(command);
-            // Skip and take are passed through unchecked; paging limits are left to the server.
-            return await SendListQuery<ListDataAccessUsersQueryResult>(queryOut, timeoutSeconds, cancellationToken);
-        }
+                var timeoutSeconds = GetQueryTimeoutSeconds(command);
+                _logWriter.WriteEvent(UserId, SessionId, queryOperationId, String.Format("{0}: data {1}, access level {2}, waiting for reply {3} s", command, dataId, accessLevel, timeoutSeconds), LogEventLevel.Information);
+                cancellationToken.ThrowIfCancellationRequested();
 
-        private async Task<IUserAccessResult> GetDataAccessLevel(
-            string command,
-            Guid dataId,
-            IUserReference userReference,
-            CancellationToken cancellationToken)
-        {
-            var queryOut = new GetDataAccessLevelQuery(Session.LastSessionInfo)
+                var operation = StartTimer();
+                var query = new ModifyDataUserAuthorizationQuery(command, dataId, DsToDtTypesFactory.CreateUserReference(userReference), DsToDtTypesFactory.CreateAccessLevel(accessLevel), queryOperationId)
+                {
+                    CurrentUserId = UserId,
+                    ClientVersion = Version.ToString(),
+                    ClientProcessId = ProcessId
+                };
+                var queryResult = await SendQuery<IModifyDataUserAuthorizationQueryResult>(query, timeoutSeconds).ConfigureAwait(false);
+                if (QuerySucceeded(query, queryResult, result))
+                {
+                    result.UserAccessLevel = DtToDsTypesFactory.CreateUserAccessLevel(queryResult.UserAccessLevel, queryResult.Users);
+                    _logWriter.WriteEvent(UserId, SessionId, queryOperationId, String.Format("{0}: {1:0} ms", command, StopTimer(operation).TotalMilliseconds), LogEventLevel.Information);
+                }
+            }
+            catch (Exception exception)
             {
-                DataId = dataId,
-                UserReference = userReference != null
-                    ? new UserReferenceCommandValue(userReference)
-                    : null
-            };
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(command);
-            return await SendQuery<GetDataAccessLevelQueryResult>(queryOut, timeoutSeconds);
+                HandleException(command, exception, result);
+            }
+            return result;
         }
 
         #endregion
 
         #region IDataExplorer implementation
-
-        private async Task<IResult> SubscribeDataVersionEvents(string command, Guid dataId, Action<IDataVersionNotification> dataVersionEventCallback)
-        {
-            var commandOut = new SubscribeDataEventsCommand(Session.LastSessionInfo)
-            {
-                DataId = dataId
-            };
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(command);
-            // The callback and polling stay untouched when the subscribe command fails, so a
-            // failed subscribe leaves no half-set state.
-            var queryResult = await SendCommand(commandOut, timeoutSeconds);
-            if (!queryResult.Success)
-                return queryResult;
-
-            // The callback to use when there is a new DataEventChannel message to handle.
-            _dataVersionEventCallback = dataVersionEventCallback;
-
-            // Polling starts only after a successful subscribe, because events arrive through
-            // polling.
-            Session.ChangeEventPollingTime(EventsPollingTimeSeconds);
-            return queryResult;
-        }
-
-        private async Task<IResult> UnsubscribeDataVersionEvents(string command, Guid dataId)
-        {
-            // This is sampled before unsubscribing so polling is only stopped on the change from
-            // some subscriptions to none, not on every unsubscribe while the list is already
-            // empty.
-            var anySubscribed = Session.RegisteredDataIds.Any();
-
-            var commandOut = new UnsubscribeDataEventsCommand(Session.LastSessionInfo)
-            {
-                DataId = dataId
-            };
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(command);
-            var queryResult = await SendCommand(commandOut, timeoutSeconds);
-            if (!queryResult.Success)
-                return queryResult;
-
-            if (anySubscribed && !Session.RegisteredDataIds.Any())
-            {
-                // Disable the DataEventChannel data polling functionality in
-                // Tekla.Technology.Messaging.Session, because there are no more
-                // data subscriptions.
-                Session.ChangeEventPollingTime(TimeSpan.Zero);
-            }
-
-            return queryResult;
-        }
-
-        /// <summary>
-        /// Polling exceptions are logged and swallowed so one failed poll does not stop later
-        /// polls.
-        /// </summary>
-        private async Task OnEventsPollingTime()
-        {
-            try
-            {
-                await Session.ListNewEvents();
-            }
-            catch (Exception ex)
-            {
-                OnEventsPollingException(ex);
-            }
-        }
-
-        private async Task OnDataEventChannelMessage(IMessage message)
-        {
-            if (message is DataEventChannelBroadcast)
-            {
-                var dataVersionEvent = message as DataEventChannelBroadcast;
-                await AggregateEvents(dataVersionEvent);
-            }
-        }
 
         private void OnDataVersionNotification(Guid messageId, IDataVersionNotification dataVersionNotification)
         {
@@ -332,82 +140,7 @@ namespace Tekla.DataSharing.Facade
 
         #endregion
 
-        #region ITestApplication implementation
-
-        /// <summary>Start the test.</summary>
-        /// <returns>
-        /// Information of the test.
-        /// </returns>
-        private async Task<IStartTestResult> StartTest(Guid testId, string testName, TimeSpan testDuration, TimeSpan testSleep)
-        {
-            var query = new StartTestQuery(Session.LastSessionInfo)
-            {
-                TestId = testId,
-                TestName = testName,
-                TestDuration = testDuration,
-                TestSleep = testSleep
-            };
-
-            return await SendQuery<StartTestQueryResult>(query, 20);
-        }
-
-        #endregion
-
         #region Methods
-
-        /// <summary>One-way message, no return value expected.</summary>
-        private async Task SendQueryAsOneWayMessage(Query query)
-        {
-            await Session.Send(query);
-        }
-
-        /// <summary>
-        /// A timeout of zero means send with no timeout. The result is default(T) when the reply is
-        /// missing or of another type, so callers can get null.
-        /// </summary>
-        private async Task<T> SendQuery<T>(Query query, int timeoutSeconds) where T : IQueryResult
-        {
-            if (timeoutSeconds == 0)
-            {
-                await Session.Send(query);
-            }
-            else
-            {
-                await Session.Send(query, TimeSpan.FromSeconds(timeoutSeconds));
-            }
-
-            T result = default(T);
-            if (query.MessageResult is T)
-            {
-                result = (T)query.MessageResult;
-            }
-
-            return result;
-        }
-
-        /// <summary>
-        /// The cancellation token only reaches the send when a timeout is given; with zero seconds
-        /// the send cannot be cancelled.
-        /// </summary>
-        private async Task<T> SendListQuery<T>(IListQuery query, int timeoutSeconds, CancellationToken cancellationToken = default(CancellationToken)) where T : IListQueryResult
-        {
-            if (timeoutSeconds == 0)
-            {
-                await Session.Send(query);
-            }
-            else
-            {
-                await Session.Send(query, TimeSpan.FromSeconds(timeoutSeconds), cancellationToken);
-            }
-
-            T result = default(T);
-            if (query.MessageResult is T)
-            {
-                result = (T)query.MessageResult;
-            }
-
-            return result;
-        }
 
         /// <summary>
         /// Commands with no entry in the timeout map fall back to the default timeout.
@@ -429,35 +162,6 @@ namespace Tekla.DataSharing.Facade
             return result;
         }
 
-        private async Task<ISessionResult> BeginUserSession(
-            string clientApplicationName, string clientApplicationVersion,
-            IServiceStatus cacheServiceStatus, IServiceStatus localStorageStatus)
-        {
-            var command = new BeginUserSessionCommand(Session.LastSessionInfo)
-            {
-                CacheServiceStatus = cacheServiceStatus,
-                LocalStorageStatus = localStorageStatus,
-
-                ClientApplicationName = clientApplicationName,
-                ClientApplicationVersion = clientApplicationVersion
-            };
-
-            // User details are copied only on success, so a failed session start keeps the earlier
-            // values.
-            var queryResult = await SendCommand(command, BeginUserSessionQueryTimeoutSeconds);
-            if (queryResult.Success)
-            {
-                AuthenticationType = queryResult.AuthenticationType;
-                FirstName = queryResult.FirstName;
-                LastName = queryResult.LastName;
-                EmailAddress = queryResult.EmailAddress;
-                ComputerName = queryResult.ComputerName;
-                AuthenticationUri = queryResult.AuthenticationUri;
-                RedirectServiceUri = queryResult.RedirectServiceUri;
-            }
-            return queryResult;
-        }
-
         private string GetFormattedSessionLength(TimeSpan sessionLength)
         {
             // Hours come from TotalHours so spans over a day still count; for example 26 h 5 min
@@ -467,12 +171,6 @@ namespace Tekla.DataSharing.Facade
             return ((hours > 0)
                 ? string.Format("{0} h {1} min", hours, minutes)
                 : string.Format("{0} min", minutes));
-        }
-
-        private async Task<IResult> EndUserSession()
-        {
-            var result = await SendCommand(new EndUserSessionCommand(Session.LastSessionInfo));
-            return result;
         }
 
         private static DsStopwatch StartTimer()
@@ -487,13 +185,6 @@ namespace Tekla.DataSharing.Facade
             return result;
         }
 
-        private async Task<string> CalculateMd5ChecksumAsync(FileInfo blobFile, Guid requestMessageId)
-        {
-            return await Task.Run(() =>
-            {
-                return CalculateMd5Checksum(blobFile, requestMessageId);
-            });
-        }
         private string CalculateMd5Checksum(FileInfo blobFile, Guid requestMessageId)
         {
             _logWriter.WriteEvent(UserId, SessionId, requestMessageId, "Started blob checksum calculation.", LogEventLevel.Information);
@@ -524,33 +215,6 @@ namespace Tekla.DataSharing.Facade
             return checksumString;
         }
 
-        private async Task Upload(string command, IUploadSet uploadSet)
-        {
-            // Uploads always use the long-upload timeout, whatever command started them.
-            var timeoutSeconds = GetQueryTimeoutSeconds(LongUploadCommand);
-            var requestMessageId = Session.CreateGuid();
-
-            // With no new packets, no begin, transfer or end messages are sent at all, but
-            // statistics are still copied to the result.
-            if (uploadSet.NewPackets.Any())
-            {
-                // Begin must finish before blobs move, and blobs before end, because the end
-                // command carries the final statistics.
-                await SendBeginUpload(uploadSet, requestMessageId);
-                await UploadBlobs(uploadSet, requestMessageId);
-
-                var uploadResult = new UploadResult
-                {
-                    TransferStatistics = uploadSet.UploadStatistics
-                };
-
-                var endUploadCommand = new EndUploadCommand(Session.LastSessionInfo, uploadSet.UploadId, uploadResult);
-                await SendCommand(endUploadCommand, timeoutSeconds);
-            }
-
-            uploadSet.UploadResult.TransferStatistics = uploadSet.UploadStatistics;
-        }
-
         private void SendCancelUpload(Guid uploadId)
         {
             // The task is not awaited, so the cancel is fire-and-forget and any send failure is
@@ -560,73 +224,28 @@ namespace Tekla.DataSharing.Facade
 
         private async Task UploadBlobs(IUploadSet uploadSet, Guid requestMessageId)
         {
-            uploadSet.UploadStatistics.UploadHalted--;
-            uploadSet.UploadResult.ResetUploadTimer();
-            var transferringTask = Task.Run(() =>
+            // A failed transfer is recorded on the upload result, so the caller cancels the
+            // upload.
+            try
             {
-                if (uploadSet.UploadProgressCallback != null)
-                {
-                    WriteLogUploadStatistics(uploadSet, requestMessageId);
-
-                    // Despite the names, these are totals: transferred plus remaining bytes, and
-                    // used plus remaining time. For example 30 MB sent and 70 MB left reports 100
-                    // MB.
-                    var bytesLeft = uploadSet.UploadStatistics.TransferedBytes + uploadSet.UploadStatistics.BytesLeft;
-                    var timeLeft = uploadSet.UploadStatistics.TimeUsed + uploadSet.UploadStatistics.TimeLeft;
-                    uploadSet.DataTransferProgressCallback(uploadSet.UploadId, NumberOfUploadingEvents.NumberOfUploadingEventsBegining,
-                        uploadSet.UploadStatistics.NumberOfUploadingFiles,
-                        bytesLeft, 0, uploadSet.UploadStatistics.BytesPerSecond, timeLeft, 0);
-                }
-            });
-            // The progress report and the transfer check run at the same time; WhenAll waits for
-            // both and passes on a failure from either.
-            var transferredTask = UploadBlobsCheck(uploadSet);
-            await Task.WhenAll(transferringTask, transferredTask);
+                await UploadBlobsCheck(uploadSet).ConfigureAwait(false);
+            }
+            catch (Exception exception)
+            {
+                HandleException("UploadBlobs", uploadSet.Exception ?? exception, uploadSet.UploadResult);
+            }
         }
 
-        private async Task Download(string command, IDownloadSet downloadSet)
+        /// <summary>
+        /// Copies the blob of the upload into the container that BeginUpload named.
+        /// </summary>
+        private async Task UploadBlobsCheck(IUploadSet uploadSet)
         {
-            var requestMessageId = Session.CreateGuid();
-
-            if (downloadSet.DataPackets.Any())
-            {
-                await SendBeginDownload(downloadSet, requestMessageId);
-                await DownloadBlobs(downloadSet, requestMessageId);
-                await SendEndDownload(downloadSet);
-            }
-            else
-            {
-                // only DownloadResult.Cancelled flag is exposed externally
-                var taskCompletionSource = new TaskCompletionSource<bool>();
-                taskCompletionSource.SetResult(downloadSet.Cancellation.IsCancellationRequested);
-                downloadSet.DownloadTask = taskCompletionSource.Task;
-            }
-
-            downloadSet.DownloadResult.TransferStatistics = downloadSet.DownloadStatistics;
-        }
-
-        private async Task DownloadBlobs(IDownloadSet downloadSet, Guid requestMessageId)
-        {
-            downloadSet.DownloadStatistics.DownloadHalted--;
-            downloadSet.DownloadResult.ResetDownloadTimer();
-            var transferringTask = Task.Run(() =>
-            {
-                if (downloadSet.DataTransferProgressCallback != null)
-                {
-                    WriteLogDownloadStatistics(downloadSet, requestMessageId);
-
-                    // As for uploads, these are totals of transferred plus remaining bytes and
-                    // used plus remaining time.
-                    var bytesLeft = downloadSet.DownloadStatistics.TransferedBytes + downloadSet.DownloadStatistics.BytesLeft;
-                    var timeLeft = downloadSet.DownloadStatistics.TimeUsed + downloadSet.DownloadStatistics.TimeLeft;
-                    downloadSet.DataTransferProgressCallback(downloadSet.DownloadId,
-                        NumberOfDownloadingEvents.NumberOfDownloadingEventsBegining,
-                        downloadSet.DownloadStatistics.NumberOfDownloadingFiles, bytesLeft, 0,
-                        downloadSet.DownloadStatistics.BytesPerSecond, timeLeft, 0);
-                }
-            });
-            var transferredTask = DownloadBlobsCheck(downloadSet);
-            await Task.WhenAll(transferringTask, transferredTask);
+            var blobUpload = uploadSet.BlobUpload;
+            uploadSet.InternalTokenSource = CancellationTokenSource.CreateLinkedTokenSource(uploadSet.CancellationToken);
+            blobUpload.InputStream.Seek(0, SeekOrigin.Begin);
+            await new BlobStorageClient().UploadAsync(blobUpload.ContainerSas, GenerateBlobName(blobUpload.DataPacket.DataContentId), blobUpload.InputStream, uploadSet.UploadId, blobUpload.BlobId, OnBlobUploadTransferProgress, uploadSet, uploadSet.InternalTokenSource.Token).ConfigureAwait(false);
+            uploadSet.IsTransferCompleted = true;
         }
 
         private void OnDataPacketDownloaded(IDownloadSet downloadSet, IDownloadContext downloadContext, Guid requestMessageId)
@@ -669,68 +288,63 @@ namespace Tekla.DataSharing.Facade
 
         private async Task SendAddTags(IUploadSet uploadSet, IBlobUpload blobUpload)
         {
-            var commandOut = new AddTagsCommand(Session.LastSessionInfo,blobUpload.DataPacket.DataVersionId)
-            {
-                NewTagsDictionary = uploadSet.NewTagsDictionary
-            };
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(LongUploadCommand);
-            var commandResult = await SendCommand(commandOut, timeoutSeconds);
-            if (!commandResult.Success)
-                throw new ConfigurationException(LongUploadCommand, commandResult.ErrorMessage);
+            var query = CreateUploadQuery("AddTags", uploadSet, Guid.NewGuid());
+            var queryResult = await SendQuery<IUploadQueryResult>(query, GetQueryTimeoutSeconds("AddTags")).ConfigureAwait(false);
+            QuerySucceeded(query, queryResult, uploadSet.UploadResult);
         }
 
         private async Task SendBeginUpload(IUploadSet uploadSet, Guid requestMessageId)
         {
-            var commandOut = new BeginUploadCommand(Session.LastSessionInfo, uploadSet.UploadId, uploadSet.RootDataId, uploadSet.RootDataName);
-            foreach (var packet in uploadSet.NewPackets)
+            // The content is identified before the upload begins, so the packet sent describes
+            // the blob that follows.
+            var blobUpload = uploadSet.BlobUpload;
+            blobUpload.DataPacket.DataContentId = Guid.NewGuid();
+            blobUpload.DataPacket.DataContentChecksum = CalculateMd5Checksum(blobUpload.InputStream);
+            blobUpload.DataPacket.DataContentSize = blobUpload.BlobSize;
+            blobUpload.UploadPacket = new UploadPacket(blobUpload.BlobId)
             {
-                commandOut.Files.Add(packet.DataPacket);
+                UploadId = uploadSet.UploadId,
+                Data = blobUpload.Data,
+                DataTags = blobUpload.Data == null ? null : blobUpload.Data.Tags,
+                DataVersion = blobUpload.DataVersion,
+                PreviousDataVersionId = blobUpload.PreviousDataVersionId,
+                DataVersionTags = blobUpload.DataVersion == null ? null : blobUpload.DataVersion.Tags,
+                DataPacket = blobUpload.DataPacket,
+                BlobStorage = blobUpload.BlobStorage
+            };
+
+            var query = CreateUploadQuery("BeginUpload", uploadSet, requestMessageId);
+            query.NewContentBaselines = DsToDtTypesFactory.CreateTags(uploadSet.NewContentBaselines);
+            query.OldContentBaselines = DsToDtTypesFactory.CreateTags(uploadSet.OldContentBaselines);
+            query.UseDataLocking = uploadSet.UseDataLocking;
+            var queryResult = await SendQuery<IUploadQueryResult>(query, GetQueryTimeoutSeconds("BeginUpload")).ConfigureAwait(false);
+            if (QuerySucceeded(query, queryResult, uploadSet.UploadResult))
+            {
+                blobUpload.ContainerSas = queryResult.ContainerSas;
             }
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(LongUploadCommand);
-            await SendCommand(commandOut, timeoutSeconds);
         }
 
-        private async Task SendAddDataTags(IUploadSet uploadSet, IBlobUpload blobUpload)
+        private UploadQuery CreateUploadQuery(string command, IUploadSet uploadSet, Guid requestMessageId)
         {
-            var commandOut = new AddDataTagsCommand(Session.LastSessionInfo, blobUpload.DataPacket.DataId)
+            return new UploadQuery(command, uploadSet.UploadId, requestMessageId)
             {
-                NewTagsDictionary = uploadSet.NewRootTagsDictionary
+                CurrentUserId = UserId,
+                ClientVersion = Version.ToString(),
+                ClientProcessId = ProcessId,
+                DataId = uploadSet.BlobUpload.DataPacket.DataId,
+                UploadPacket = DsToDtTypesFactory.CreateUploadPacket(uploadSet.BlobUpload.UploadPacket)
             };
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(LongUploadCommand);
-            var commandResult = await SendCommand(commandOut, timeoutSeconds);
-            if (!commandResult.Success)
-                throw new ConfigurationException(LongUploadCommand, commandResult.ErrorMessage);
-        }
-
-        private async Task SendAddDataVersionTags(IUploadSet uploadSet, IBlobUpload blobUpload)
-        {
-            var commandOut = new AddDataVersionTagsCommand(Session.LastSessionInfo, blobUpload.DataPacket.DataVersionId)
-            {
-                NewTagsDictionary = uploadSet.NewRootTagsDictionary
-            };
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(LongUploadCommand);
-            var commandResult = await SendCommand(commandOut, timeoutSeconds);
-            if (!commandResult.Success)
-                throw new ConfigurationException(LongUploadCommand, commandResult.ErrorMessage);
         }
 
         private async Task SendEndUpload(IUploadSet uploadSet)
         {
-            var uploadResult = new UploadResult
+            var query = CreateUploadQuery("EndUpload", uploadSet, Guid.NewGuid());
+            var queryResult = await SendQuery<IUploadQueryResult>(query, GetQueryTimeoutSeconds("EndUpload")).ConfigureAwait(false);
+            if (QuerySucceeded(query, queryResult, uploadSet.UploadResult))
             {
-                TransferStatistics = uploadSet.UploadStatistics
-            };
-
-            var commandOut = new EndUploadCommand(Session.LastSessionInfo, uploadSet.UploadId, uploadResult);
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(LongUploadCommand);
-            var commandResult = await SendCommand(commandOut, timeoutSeconds);
-            if (!commandResult.Success)
-                throw new ConfigurationException(LongUploadCommand, commandResult.ErrorMessage);
+                uploadSet.UploadResult.DataList = new DataList(queryResult);
+                uploadSet.UploadResult.DataVersionList = new DataVersionList(queryResult);
+            }
         }
 
         /// <summary>
@@ -739,43 +353,11 @@ namespace Tekla.DataSharing.Facade
         /// <returns></returns>
         private async Task<IUploadResult> SendResetUploadTimer(IUploadSet uploadSet, Guid requestMessageId)
         {
-            var uploadResult = new UploadResult
-            {
-                TransferStatistics = uploadSet.UploadStatistics
-            };
-
-            var commandOut = new ResetUploadTimerCommand(Session.LastSessionInfo, uploadSet.UploadId, uploadResult);
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(LongUploadCommand);
-            var commandResult = await SendCommand(commandOut, timeoutSeconds);
-            if (!commandResult.Success)
-            {
-                // The cast assumes any exception on the result is an UploadException; another type
-                // would throw InvalidCastException here.
-                var uploadException = (UploadException) uploadResult.Exception;
-                var resetUploadTimerException = new ResetUploadTimerException(LongUploadCommand, commandResult.ErrorMessage);
-                resetUploadTimerException.UploadException = uploadException;
-                resetUploadTimerException.RequestMessageId = requestMessageId; // Resent "original" ExecutionError
-                throw resetUploadTimerException;
-            }
-
+            var uploadResult = new UploadResult(Sync, uploadSet.UploadId);
+            var query = CreateUploadQuery("ResetUploadTimer", uploadSet, requestMessageId);
+            var queryResult = await SendQuery<IUploadQueryResult>(query, GetQueryTimeoutSeconds("ResetUploadTimer")).ConfigureAwait(false);
+            QuerySucceeded(query, queryResult, uploadResult);
             return uploadResult;
-        }
-
-        /// <summary>
-        /// Send cancel upload message
-        /// Do not want to wait for the result from the server
-        /// </summary>
-        /// <param name="uploadId"></param>
-        /// <returns></returns>
-        private async Task SendCancelUploadAsync(Guid uploadId)
-        {
-            var commandOut = new CancelUploadCommand(Session.LastSessionInfo, uploadId);
-
-            var requestMessageId = Session.CreateGuid();
-            _logWriter.WriteEvent(UserId, SessionId, requestMessageId, "Sending CancelUploadCommand", LogEventLevel.Information);
-            await Session.Send(commandOut);
-            _logWriter.WriteEvent(UserId, SessionId, requestMessageId, "Sent CancelUploadCommand", LogEventLevel.Information);
         }
 
         #endregion
@@ -818,126 +400,6 @@ namespace Tekla.DataSharing.Facade
             formattedResult = string.Format("Upload statistics: UploadId {0}, Count: {1}, Totals: {2:0.000} MB, {3:0.0} h, {4:0.000} MBytes/s", uploadSet.UploadId, 1, uploadedMBytes, totalHours, uploadedMBytesPerSecond);
             _logWriter.WriteEvent(UserId, SessionId, requestMessageId, formattedResult, LogEventLevel.Information);
         }
-
-        private async Task SendBeginDownload(IDownloadSet downloadSet, Guid requestMessageId)
-        {
-            var commandOut = new BeginDownloadCommand(Session.LastSessionInfo, downloadSet.DownloadId);
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(LongDownloadCommand);
-            await SendCommand(commandOut, timeoutSeconds);
-        }
-
-        private async Task SendEndDownload(IDownloadSet downloadSet)
-        {
-            var twelveHundredsAndFour = new NullReferenceException();
-            // A missing result ends the download with NullReferenceException before any packet is
-            // handled.
-            if ((downloadSet.DownloadResult == null))
-                throw twelveHundredsAndFour;
-
-            downloadSet.DownloadResult.Files = downloadSet.DataPackets.ToList();
-            var fileCount = downloadSet.DownloadResult.Files.Count;
-            var fileIndex = 0;
-
-            // FindIndex gives -1 when the latest version packet is not in the list, so no context
-            // is then marked as latest.
-            var latestDataVersionPacketIndex =
-                downloadSet.DataPackets.FindIndex(d => d.Id == downloadSet.LatestDataVersion);
-            Exception exception = null;
-            List<IDataPacket> unknownDataPackets = null;
-            // The loop runs while bytes remain. It hands each finished packet to the callback in
-            // list order, or else reports busy progress and yields.
-            while (downloadSet.DownloadStatistics.BytesLeft > 0) // any file left to transfer?
-            {
-                downloadSet.DownloadStatistics.BusyTransferring = true;
-                var transferredFile = fileIndex < fileCount;
-                // Packet numbers are offset so they count within the overall total; for example 3
-                // packets here out of 10 overall number 7, 8, 9.
-                var packetNumber = fileIndex + downloadSet.OverallPacketCount - fileCount;
-                var downloadContext = new DownloadContext(downloadSet.DownloadId, transferredFile ? downloadSet.DownloadResult.Files[fileIndex] : null,
-                    packetNumber, downloadSet.OverallPacketCount);
-                // Without a packet callback every pass takes the busy branch, and the file index
-                // and file count never move.
-                if (downloadSet.PacketDownloadedCallback != null && transferredFile) // file transferred
-                {
-                    downloadSet.DownloadStatistics.NumberOfDownloadingFiles--;
-                    if (fileIndex == latestDataVersionPacketIndex)
-                        downloadContext.IsLatestChangedPacket = true;
-                    fileIndex++;
-                    OnDataPacketDownloaded(downloadSet, downloadContext, Guid.Empty);
-                }
-                else // no file transferred
-                {
-                    // The busy state is set to true at the top of each pass, so the Changed event
-                    // is always the one chosen here.
-                    downloadSet.DownloadResult.ResetDownloadTimer();
-                    // enter busy loop
-                    var downloadProgressInfo = new TransferProgressInfo(
-                        downloadSet.DownloadId,
-                        downloadSet.DownloadStatistics.BusyTransferring ? NumberOfDownloadingEvents.NumberOfDownloadingEventsChanged : NumberOfDownloadingEvents.NumberOfDownloadingEventsBusyTransferring,
-                        downloadSet.DownloadStatistics.NumberOfDownloadingFiles,
-                        downloadSet.DownloadStatistics.BytesLeft, 0,
-                        downloadSet.DownloadStatistics.BytesPerSecond, downloadSet.DownloadStatistics.TimeLeft,
-                        0, Guid.Empty, transferredFile ? downloadSet.DownloadResult.Files[fileIndex].Id : Guid.Empty);
-                    downloadSet.BusyTransferring(downloadProgressInfo);
-                }
-
-                // check last failure
-                exception = downloadSet.DownloadResult.Exception;
-                if (exception != null)
-                {
-                    var typeName = exception.GetType().ToString();
-                    // The type is matched by full name, so subclasses of DownloadException do not
-                    // give their unknown packets.
-                    if (typeName == "Tekla.DataSharing.Facade.DownloadException")
-                    {
-                        var downloadException = (DownloadException) exception;
-                        unknownDataPackets = downloadException.UnknownDataPackets;
-                    }
-                    // Any recorded failure ends the loop at once; unknown packets are reported
-                    // before the server hears of the failure.
-                    break;
-                }
-                // Yielding here lets other messages arrive and update the byte count; without it
-                // the loop would spin on stale statistics.
-                await RefreshDownload(downloadSet.Cancellation, downloadSet.DownloadId); // allow other messages to be processed
-            }
-
-            if (unknownDataPackets != null)
-            {
-                throw new DownloadDataException(LongDownloadCommand, DataSharingExceptionCode.UnknownDataPackets, unknownDataPackets);
-            }
-
-            var timeoutSeconds = GetQueryTimeoutSeconds(LongDownloadCommand);
-
-            if (exception != null)
-            {
-                // A failed download is reported with the exception text and without the long
-                // timeout.
-                var result = await Session.Send(new EndDownloadCommand(Session.LastSessionInfo, downloadSet.DownloadId,
-                    exception.ToString()));
-                if (result == null)
-                    throw new Exception("result is null");
-                if (!(result is CommandResult))
-                    throw new Exception("result is not CommandResult");
-                var endDownloadResult = (CommandResult) result;
-                if (!endDownloadResult.Success)
-                    throw new DownloadDataException(LongDownloadCommand, endDownloadResult.ErrorMessage);
-            }
-            else
-            {
-                var result = await Session.Send(new EndDownloadCommand(Session.LastSessionInfo, downloadSet.DownloadId),
-                    TimeSpan.FromSeconds(timeoutSeconds));
-                if (result == null)
-                    throw new Exception("result is null");
-                if (!(result is CommandResult))
-                    throw new Exception("result is not CommandResult");
-                var endDownloadResult = (CommandResult) result;
-                if (!endDownloadResult.Success)
-                    throw new DownloadDataException(LongDownloadCommand, endDownloadResult.ErrorMessage);
-            }
-        }
-
 
         #endregion
     }

@@ -7,21 +7,8 @@ using System.Text;
 using System.Threading.Tasks;
 using Tekla.DataSharing.BlobStorageFacade;
 using Tekla.DataSharing.DataTransfer;
-using Tekla.DataSharing.ObjectModel.TemporarySupport;
 using Tekla.Technology.Messaging;
-using AccessLevel = Tekla.DataSharing.BlobStorageFacade.AccessLevel;
-using AppVersion = Tekla.DataSharing.ObjectModel.TemporarySupport.AppVersion;
 using BlobStorageException = Tekla.DataSharing.BlobStorageFacade.BlobStorageException;
-using BlobStorageFeatureFacade = Tekla.DataSharing.BlobStorageFacade.BlobStorageFeatureFacade;
-using DeniedObjectInformation = Tekla.DataSharing.BlobStorageFacade.DeniedObjectInformation;
-using DownloadBasketType = Tekla.DataSharing.BlobStorageFacade.DownloadBasketType;
-using DownloadStatusType = Tekla.DataSharing.BlobStorageFacade.DownloadStatusType;
-using DownloadType = Tekla.DataSharing.BlobStorageFacade.DownloadType;
-using ResultCode = Tekla.DataSharing.BlobStorageFacade.ResultCode;
-using SaveMode = Tekla.DataSharing.BlobStorageFacade.SaveMode;
-using UploadBasketType = Tekla.DataSharing.BlobStorageFacade.UploadBasketType;
-using UploadStatus = Tekla.DataSharing.BlobStorageFacade.UploadStatus;
-using UploadType = Tekla.DataSharing.BlobStorageFacade.UploadType;
 
 namespace Tekla.DataSharing.Facade
 {

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 
 using Tekla.DataSharing.BlobStorage;
 using Tekla.Technology.Messaging;
-using Tekla.DataSharing.Profiling;
 
 namespace Tekla.DataSharing.Facade
 {
@@ -23,7 +22,7 @@ namespace Tekla.DataSharing.Facade
         /// <param name="take">Maximum number of results to return</param>
         /// <param name="cancellationToken">Token for cancel operation</param>
         /// <returns>A list containing the data objects</returns>
-        public async Task<IDataListResult> ListData(int skip, int take, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        public async Task<IDataListResult> ListDataAsync(int skip, int take, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             // Each public entry point writes a delimiter keyed by user and session before
             // delegating, so log entries from the shared private overloads can be grouped per
@@ -32,7 +31,7 @@ namespace Tekla.DataSharing.Facade
             _logWriter.WriteDelimiter(this.UserId, this.SessionId, "ListData");
             // Empty strings stand for "no filter" for both data type and tag, so this overload and
             // ListData(string.Empty, string.Empty, skip, take) send the same request.
-            return await ListData("ListData", string.Empty, string.Empty, skip, take, cancellationToken).ConfigureAwait(false);
+            return await ExecuteListQueryAsync("ListData", string.Empty, string.Empty, skip, take, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -43,12 +42,12 @@ namespace Tekla.DataSharing.Facade
         /// <param name="take">Maximum number of results to return</param>
         /// <param name="cancellationToken">Token for cancel operation</param>
         /// <returns>A list containing the data objects</returns>
-        public async Task<IDataListResult> ListData(string dataType, int skip, int take, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        public async Task<IDataListResult> ListDataAsync(string dataType, int skip, int take, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             _logWriter.WriteDelimiter(this.UserId, this.SessionId, "ListData");
             // The tag filter is passed as string.Empty, so only the data type narrows the result
             // set; skip and take still page over the filtered list.
-            return await ListData("ListData", dataType, string.Empty, skip, take, cancellationToken).ConfigureAwait(false);
+            return await ExecuteListQueryAsync("ListData", dataType, string.Empty, skip, take, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -60,10 +59,10 @@ namespace Tekla.DataSharing.Facade
         /// <param name="take">Maximum number of results to return</param>
         /// <param name="cancellationToken">Token for cancel operation</param>
         /// <returns>A list containing the data objects</returns>
-        public async Task<IDataListResult> ListData(string dataType, string tagFilter, int skip, int take, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        public async Task<IDataListResult> ListDataAsync(string dataType, string tagFilter, int skip, int take, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             _logWriter.WriteDelimiter(this.UserId, this.SessionId, "ListData");
-            return await ListData("ListData", dataType, tagFilter, skip, take, cancellationToken).ConfigureAwait(false);
+            return await ExecuteListQueryAsync("ListData", dataType, tagFilter, skip, take, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -72,12 +71,12 @@ namespace Tekla.DataSharing.Facade
         /// <param name="dataId">Unique identifier of the data object</param>
         /// <param name="cancellationToken">Token for cancel operation</param>
         /// <returns>DataVersionListResult</returns>
-        public async Task<IDataVersionListResult> ListDataVersions(Guid dataId, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        public async Task<IDataVersionListResult> ListDataVersionsAsync(Guid dataId, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             _logWriter.WriteDelimiter(this.UserId, this.SessionId, "ListDataVersions");
             // Guid.Empty fills both baseline and target, which the private overload receives as
             // "no bound", so every version of the data object is listed.
-            return await ListDataVersions("ListDataVersions", dataId, Guid.Empty, Guid.Empty, cancellationToken).ConfigureAwait(false);
+            return await ExecuteListDataVersionsQueryAsync("ListDataVersions", dataId, Guid.Empty, Guid.Empty, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -87,12 +86,12 @@ namespace Tekla.DataSharing.Facade
         /// <param name="baselineDataVersionNumber">Number of a data version of the data object</param>
         /// <param name="cancellationToken">Token for cancel operation</param>
         /// <returns>DataVersionListResult</returns>
-        public async Task<IDataVersionListResult> ListDataVersions(Guid dataId, int baselineDataVersionNumber, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        public async Task<IDataVersionListResult> ListDataVersionsAsync(Guid dataId, int baselineDataVersionNumber, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             _logWriter.WriteDelimiter(this.UserId, this.SessionId, "ListDataVersions");
             // The baseline number is passed with int.MaxValue as the target, so the listing runs
             // from the baseline with no upper bound unless versions are numbered above that value.
-            return await ListDataVersions("ListDataVersions", dataId, baselineDataVersionNumber, int.MaxValue, cancellationToken).ConfigureAwait(false);
+            return await ExecuteListDataVersionsQueryAsync("ListDataVersions", dataId, baselineDataVersionNumber, int.MaxValue, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -102,13 +101,13 @@ namespace Tekla.DataSharing.Facade
         /// <param name="baselineDataVersionId">Unique identifier of a data version of the data object</param>
         /// <param name="cancellationToken">Token for cancel operation</param>
         /// <returns>DataVersionListResult</returns>
-        public async Task<IDataVersionListResult> ListDataVersions(Guid dataId, Guid baselineDataVersionId, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        public async Task<IDataVersionListResult> ListDataVersionsAsync(Guid dataId, Guid baselineDataVersionId, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             _logWriter.WriteDelimiter(this.UserId, this.SessionId, "ListDataVersions");
             // Only the target is Guid.Empty here, leaving the list open at the top end; the
             // id-based and number-based overloads mark an open end differently (Guid.Empty versus
             // int.MaxValue).
-            return await ListDataVersions("ListDataVersions", dataId, baselineDataVersionId, Guid.Empty, cancellationToken).ConfigureAwait(false);
+            return await ExecuteListDataVersionsQueryAsync("ListDataVersions", dataId, baselineDataVersionId, Guid.Empty, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -119,10 +118,10 @@ namespace Tekla.DataSharing.Facade
         /// <param name="targetDataVersionId">Unique identifier of a data version of the data object</param>
         /// <param name="cancellationToken">Token for cancel operation</param>
         /// <returns>DataVersionListResult</returns>
-        public async Task<IDataVersionListResult> ListDataVersions(Guid dataId, Guid baselineDataVersionId, Guid targetDataVersionId, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        public async Task<IDataVersionListResult> ListDataVersionsAsync(Guid dataId, Guid baselineDataVersionId, Guid targetDataVersionId, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             _logWriter.WriteDelimiter(this.UserId, this.SessionId, "ListDataVersions");
-            return await ListDataVersions("ListDataVersions", dataId, baselineDataVersionId, targetDataVersionId, cancellationToken).ConfigureAwait(false);
+            return await ExecuteListDataVersionsQueryAsync("ListDataVersions", dataId, baselineDataVersionId, targetDataVersionId, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -133,13 +132,13 @@ namespace Tekla.DataSharing.Facade
         /// <param name="targetDataVersionNumber">Number of a data version of the data object</param>
         /// <param name="cancellationToken">Token for cancel operation</param>
         /// <returns>DataVersionListResult</returns>
-        public async Task<IDataVersionListResult> ListDataVersions(Guid dataId, int baselineDataVersionNumber, int targetDataVersionNumber, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        public async Task<IDataVersionListResult> ListDataVersionsAsync(Guid dataId, int baselineDataVersionNumber, int targetDataVersionNumber, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             _logWriter.WriteDelimiter(this.UserId, this.SessionId, "ListDataVersions");
             // Both bounds are version numbers here; the private overload receives them as given,
             // with no ordering check shown, so a baseline above the target is passed through
             // unchanged.
-            return await ListDataVersions("ListDataVersions", dataId, baselineDataVersionNumber, targetDataVersionNumber, cancellationToken).ConfigureAwait(false);
+            return await ExecuteListDataVersionsQueryAsync("ListDataVersions", dataId, baselineDataVersionNumber, targetDataVersionNumber, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -147,12 +146,12 @@ namespace Tekla.DataSharing.Facade
         /// </summary>
         /// <param name="dataId">Unique identifier of the data object</param>
         /// <returns>IDataResult</returns>
-        public async Task<IDataResult> GetData(Guid dataId, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        public async Task<IDataResult> GetDataAsync(Guid dataId, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             _logWriter.WriteDelimiter(this.UserId, this.SessionId, "GetData");
             // The literal "GetData" labels the log entries of the shared overload; renaming the
             // public method without changing this string would leave the logs under the old name.
-            return await GetData("GetData", dataId, cancellationToken).ConfigureAwait(false);
+            return await ExecuteDataQueryAsync("GetData", dataId, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -161,7 +160,7 @@ namespace Tekla.DataSharing.Facade
         /// <param name="dataId">Unique identifier of the data object</param>
         /// <param name="dataVersionId">Unique identifier of a data version of the data object</param>
         /// <returns>IDataVersionResult</returns>
-        public async Task<IDataVersionResult> GetDataVersion(Guid dataId, Guid dataVersionId, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        public async Task<IDataVersionResult> GetDataVersionAsync(Guid dataId, Guid dataVersionId, CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             _logWriter.WriteDelimiter(this.UserId, this.SessionId, "GetDataVersion");
             // As with GetData, the string names the operation for logging and the two ids are
@@ -182,7 +181,7 @@ namespace Tekla.DataSharing.Facade
         /// <param name="cancellationToken">Token for cancel operation</param>
         /// <param name="userObject">User-specified object send to report methods</param>
         /// <returns>DownloadResult</returns>
-        public async Task<IDownloadResult> DownloadChangePacketContents(Guid downloadId, Guid dataId, Guid baselineDataVersionId, Guid targetDataVersionId, string downloadFolder, Action<IDownloadContext> packetDownloadedCallback, IProgress<TransferProgressInfo> progress, CancellationToken cancellationToken, object userObject)
+        public async Task<IDownloadResult> DownloadChangePacketContentsAsync(Guid downloadId, Guid dataId, Guid baselineDataVersionId, Guid targetDataVersionId, string downloadFolder, Action<IDownloadContext> packetDownloadedCallback, IProgress<TransferProgressInfo> progress = null, CancellationToken cancellationToken = default(CancellationToken), object userObject = null)
         {
             _logWriter.WriteDelimiter(this.UserId, this.SessionId, "DownloadChangePacketContents");
             // The operation name is passed down so the shared implementation logs under this

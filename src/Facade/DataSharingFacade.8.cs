@@ -7,14 +7,8 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Tekla.DataSharing.BlobStorageFacade;
-using Tekla.DataSharing.Converters;
-using Tekla.DataSharing.Domain;
 using Tekla.DataSharing.DataTransfer;
-using Tekla.DataSharing.Facades;
 using Tekla.Technology.Messaging;
-using Tekla.Technology.Messaging.InternalDataModel;
-using Tekla.Technology.Messaging.Log;
-using Tekla.Technology.Messaging.Response.Common;
 
 namespace Tekla.DataSharing.Facade
 {
@@ -80,7 +74,7 @@ namespace Tekla.DataSharing.Facade
                     }
 
                     // respond to EndUserSession as soon as we have sent it forward as a one-way
-                    await SendQueryAsOneWayMessage(query).ConfigureAwait(false);
+                    await SendAsync(query).ConfigureAwait(false);
 
                     // finally, check if query succeeded
                     if (QuerySucceeded(query, null, endUserSessionResult))

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Tekla.DataSharing.DataTransfer;
-using Tekla.DataSharing.Exceptions;
 
 namespace Tekla.DataSharing.Facade
 {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 
 using Tekla.DataSharing.BlobStorage;
 using Tekla.DataSharing.DataTransfer;
-using Tekla.DataSharing.Exceptions;
 
 namespace Tekla.DataSharing.Facade
 {
@@ -88,7 +87,7 @@ namespace Tekla.DataSharing.Facade
                             BlobStorage = blobStorage
                         };
 
-                        await Upload(command, uploadSet).ConfigureAwait(false);
+                        await SendBeginAndUploadBlobs(uploadSet).ConfigureAwait(false);
 
                         if (uploadSet.UploadResult.Success)
                         {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 
 using Tekla.DataSharing.BlobStorage;
 using Tekla.DataSharing.DataTransfer;
-using Tekla.DataSharing.Exceptions;
 
 namespace Tekla.DataSharing.Facade
 {
@@ -92,7 +91,7 @@ namespace Tekla.DataSharing.Facade
                                                    BlobSize = fileStream.Length
                                                };
 
-                        await Upload(command, uploadSet).ConfigureAwait(false);
+                        await SendBeginAndUploadBlobs(uploadSet).ConfigureAwait(false);
 
                         // The session cache is not updated here, unlike UploadFull, which
                         // refreshes version timestamps after success.
@@ -179,7 +178,7 @@ namespace Tekla.DataSharing.Facade
                                                    BlobSize = fileStream.Length
                                                };
 
-                        await Upload(command, uploadSet).ConfigureAwait(false);
+                        await SendBeginAndUploadBlobs(uploadSet).ConfigureAwait(false);
 
                         uploadResult = uploadSet.UploadResult;
                     }

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 
 using Tekla.DataSharing.BlobStorage;
 using Tekla.DataSharing.DataTransfer;
-using Tekla.DataSharing.Exceptions;
 
 namespace Tekla.DataSharing.Facade
 {
@@ -77,7 +76,7 @@ namespace Tekla.DataSharing.Facade
                             BlobSize = fileStream.Length
                         };
 
-                        await Upload(command, uploadSet).ConfigureAwait(false);
+                        await SendBeginAndUploadBlobs(uploadSet).ConfigureAwait(false);
 
                         uploadResult = uploadSet.UploadResult;
                     }

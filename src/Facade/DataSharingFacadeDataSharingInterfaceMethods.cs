@@ -125,12 +125,52 @@ namespace Tekla.DataSharing.Facade
                     cancellationToken.ThrowIfCancellationRequested();
 
                     // Convert IListUserAccessLevelsQueryResult.UserAccessLevelList to IUserAccessResult.UserAccessLevel
-                    foreach (UserAccessLevel userAccessLevel in queryResult.UserAccessLevelList)
+                    foreach (DataTransfer.UserAccessLevel userAccessLevel in queryResult.UserAccessLevelList)
                     {
                         result.UserAccessLevel = DtToDsTypesFactory.CreateUserAccessLevel(userAccessLevel, queryResult.Users);
                     }
 
                     _logWriter.WriteEvent(UserId, SessionId, queryOperationId, String.Format("{0}: {1:0} ms", command, StopTimer(operation).TotalMilliseconds), LogEventLevel.Information);
+                }
+            }
+            catch (Exception e)
+            {
+                HandleException(command, e, result);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Lists the signed-in user's own access level on each data item the user can reach.
+        /// </summary>
+        private async Task<IUserAccessListResult> GetUsersDataAccessList(string command, CancellationToken cancellationToken)
+        {
+            UserAccessListResult result = new UserAccessListResult();
+            var queryOperationId = Guid.NewGuid();
+
+            try
+            {
+                CheckFacadeStatus(result);
+
+                var queryTimeoutSeconds = GetQueryTimeoutSeconds(command);
+                _logWriter.WriteEvent(UserId, SessionId, queryOperationId, String.Format("{0}: user {1}, waiting for reply {2} s", command, UserId, queryTimeoutSeconds), LogEventLevel.Information);
+
+                cancellationToken.ThrowIfCancellationRequested();
+
+                var operation = StartTimer();
+                var query = new ListUserAccessLevelsQuery(command, DsToDtTypesFactory.CreateObjectType(ObjectType.Data), UserId, 0, int.MaxValue, queryOperationId);
+                query.CurrentUserId = UserId;
+                query.ClientVersion = Version.ToString();
+                query.ClientProcessId = ProcessId;
+                query.UserReference = DataTransfer.UserReference.CreateByUserId(UserId);
+
+                var queryResult = await SendListQuery<IListUserAccessLevelsQueryResult>(query, queryTimeoutSeconds, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+                if (QuerySucceeded(query, queryResult, result))
+                {
+                    cancellationToken.ThrowIfCancellationRequested();
+                    result.UserAccessLevelList.Append(queryResult);
+                    _logWriter.WriteEvent(UserId, SessionId, queryOperationId, String.Format("{0}: {1:0} ms, {2} items", command, StopTimer(operation).TotalMilliseconds, result.UserAccessLevelList.Count), LogEventLevel.Information);
                 }
             }
             catch (Exception e)
@@ -239,7 +279,7 @@ namespace Tekla.DataSharing.Facade
                     else
                     {
                         // Map event channel name to OnDataEventChannelMessage method
-                        MapEventChannelToMethod(_currentDataEventChannelName, OnDataEventChannelMessage);
+                        MapEventChannelToMethod(_currentDataEventChannelName, OnDataVersionNotificationChannelMessage);
                         _logWriter.WriteEvent(UserId, SessionId, Guid.Empty, String.Format("Event channel {0} mapped to notifications events handler", _currentDataEventChannelName), LogEventLevel.Information);
                     }
                 }
@@ -394,13 +434,13 @@ namespace Tekla.DataSharing.Facade
                     {
                         // Only DataVersionNotification items are forwarded; other notification
                         // types in the reply are ignored.
-                        foreach (DataSharingNotification dataSharingNotification in queryResult.Notifications)
+                        foreach (DataTransfer.DataSharingNotification dataSharingNotification in queryResult.Notifications)
                         {
-                            if (dataSharingNotification is DataVersionNotification)
+                            if (dataSharingNotification is DataTransfer.DataVersionNotification)
                             {
                                 // The polling query id is passed as the operation id so the
                                 // dispatched notification can be matched to this poll in the logs.
-                                OnDataVersionNotification(query.Id, DtToDsTypesFactory.CreateDataVersionNotification(dataSharingNotification as DataVersionNotification));
+                                OnDataVersionNotification(query.Id, DtToDsTypesFactory.CreateDataVersionNotification(dataSharingNotification as DataTransfer.DataVersionNotification));
                             }
                         }
                     }

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Threading.Tasks;
 using Tekla.DataSharing.DataTransfer;
-using Tekla.DataSharing.Facade.Types;
 using Tekla.Technology.Messaging;
 
 namespace Tekla.DataSharing.Facade
@@ -148,7 +147,7 @@ namespace Tekla.DataSharing.Facade
       var timer = StartTimer();
       try
       {
-        var query = new UserSessionQuery("CloseUserSession")
+        var query = new UserSessionQuery("CloseUserSession", commandId)
         {
           CurrentUserId = UserId,
           ClientVersion = Version.ToString(),

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Tekla.Technology.Messaging;
 using System.Threading;
 using Tekla.DataSharing.DataTransfer;
-using Tekla.DataSharing.Facade.Types;
 
 namespace Tekla.DataSharing.Facade
 {
