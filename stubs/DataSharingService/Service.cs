@@ -36,6 +36,10 @@ namespace DataSharingService
             _handlers["StartUserSession"] = StartUserSession;
             _handlers["EndUserSession"] = EndUserSession;
             _handlers["CloseUserSession"] = EndUserSession;
+            AddDataHandlers();
+            AddEventHandlers();
+            AddDownloadHandlers();
+            AddAccessHandlers();
         }
 
         public string Address { get; private set; }
