@@ -1,6 +1,8 @@
 // Uses the facade against a running data sharing service.
-// Arguments: the service address and the access token.
+// Arguments: the service address, the access token and, optionally, a file to upload as new data
+// and the folder to download its latest data packet into.
 using System;
+using System.IO;
 using System.Threading.Tasks;
 using Tekla.DataSharing.Facade;
 
@@ -24,6 +26,20 @@ public static class Program
             }
             Console.WriteLine("User: " + session.User.Email + " (" + session.User.Id + ")");
             Console.WriteLine("Session: " + facade.SessionId);
+
+            if (args.Length >= 3)
+            {
+                var data = new Data("File") { Name = Path.GetFileName(args[2]) };
+                var upload = await facade.UploadFullDataAsync(Guid.NewGuid(), data, new DataVersion(data.Id, Guid.NewGuid()), false, args[2]);
+                Console.WriteLine("Uploaded: " + (upload.Success ? "data " + data.Id : upload.ErrorMessage));
+
+                var folder = args.Length >= 4 ? args[3] : Path.Combine(Path.GetTempPath(), "datasharing-example-" + data.Id);
+                Directory.CreateDirectory(folder);
+                var download = await facade.DownloadDataPacketContentsAsync(Guid.NewGuid(), data.Id, folder, context =>
+                    Console.WriteLine("Packet " + context.PacketNumber + "/" + context.PacketCount + ": " + context.DataPacket.OriginalFileName
+                        + ", " + context.DataPacket.DataContentSize + " bytes, version " + context.DataVersion.DataVersionNumber + " of " + context.Data.Name));
+                Console.WriteLine("Downloaded into " + folder + ": " + (download.Success ? download.TransferStatistics.TransferedBytes + " bytes" : download.ErrorMessage));
+            }
 
             await facade.EndUserSessionAsync();
             Console.WriteLine("Session ended.");

@@ -30,7 +30,7 @@ public class DataTests : IDisposable
         Assert.Equal(1, version.DataVersionNumber);
         Assert.Equal(data.Id, version.DataId);
         Assert.Equal("bridge.txt", version.FullDataPacket.OriginalFileName);
-        Assert.Equal("first content".Length + 3, version.FullDataPacket.DataContentSize);
+        Assert.Equal("first content".Length, version.FullDataPacket.DataContentSize);
         Assert.Null(version.DataChangePacket);
     }
 

@@ -34,7 +34,7 @@ public sealed class TestService : IDisposable
     {
         var path = Path.Combine(Folder, Guid.NewGuid().ToString(), name);
         Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllText(path, content, Encoding.UTF8);
+        File.WriteAllText(path, content, new UTF8Encoding(false));
         return path;
     }
 
