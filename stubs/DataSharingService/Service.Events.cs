@@ -70,7 +70,7 @@ namespace DataSharingService
             {
                 _subscriptions.Remove(channelName);
             }
-            return new EventSubscriptionQueryResult(string.Empty) { DataId = unsubscribe.DataId };
+            return new EventSubscriptionQueryResult { DataId = unsubscribe.DataId };
         }
 
         /// <summary>

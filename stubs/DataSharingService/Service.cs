@@ -95,6 +95,9 @@ namespace DataSharingService
         {
             using (var response = context.Response)
             {
+                // One request a connection: a kept-alive connection that the listener closes could
+                // be picked up for the next request.
+                response.KeepAlive = false;
                 try
                 {
                     string json;
