@@ -146,39 +146,9 @@ namespace Tekla.DataSharing.Facade
         /// </summary>
         private async Task<IUserAccessListResult> GetUsersDataAccessList(string command, CancellationToken cancellationToken)
         {
-            UserAccessListResult result = new UserAccessListResult();
-            var queryOperationId = Guid.NewGuid();
-
-            try
-            {
-                CheckFacadeStatus(result);
-
-                var queryTimeoutSeconds = GetQueryTimeoutSeconds(command);
-                _logWriter.WriteEvent(UserId, SessionId, queryOperationId, String.Format("{0}: user {1}, waiting for reply {2} s", command, UserId, queryTimeoutSeconds), LogEventLevel.Information);
-
-                cancellationToken.ThrowIfCancellationRequested();
-
-                var operation = StartTimer();
-                var query = new ListUserAccessLevelsQuery(command, DsToDtTypesFactory.CreateObjectType(ObjectType.Data), UserId, 0, int.MaxValue, queryOperationId);
-                query.CurrentUserId = UserId;
-                query.ClientVersion = Version.ToString();
-                query.ClientProcessId = ProcessId;
-                query.UserReference = DataTransfer.UserReference.CreateByUserId(UserId);
-
-                var queryResult = await SendListQuery<IListUserAccessLevelsQueryResult>(query, queryTimeoutSeconds, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
-                if (QuerySucceeded(query, queryResult, result))
-                {
-                    cancellationToken.ThrowIfCancellationRequested();
-                    result.UserAccessLevelList.Append(queryResult);
-                    _logWriter.WriteEvent(UserId, SessionId, queryOperationId, String.Format("{0}: {1:0} ms, {2} items", command, StopTimer(operation).TotalMilliseconds, result.UserAccessLevelList.Count), LogEventLevel.Information);
-                }
-            }
-            catch (Exception e)
-            {
-                HandleException(command, e, result);
-            }
-
-            return result;
+            // The list is asked for with the signed-in user's id in place of a data id; the
+            // service answers with that user's own entries.
+            return await GetDataOwners(command, UserId, 0, int.MaxValue, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
