@@ -76,11 +76,6 @@ namespace Tekla.DataSharing.Facade
             try
             {
                 CheckFacadeStatus(result);
-                if (userReference == null)
-                {
-                    throw new ArgumentNullException("userReference");
-                }
-
                 var timeoutSeconds = GetQueryTimeoutSeconds(command);
                 _logWriter.WriteEvent(UserId, SessionId, queryOperationId, String.Format("{0}: data {1}, access level {2}, waiting for reply {3} s", command, dataId, accessLevel, timeoutSeconds), LogEventLevel.Information);
                 cancellationToken.ThrowIfCancellationRequested();
@@ -224,8 +219,8 @@ namespace Tekla.DataSharing.Facade
 
         private async Task UploadBlobs(IUploadSet uploadSet, Guid requestMessageId)
         {
-            // A failed transfer is recorded on the upload result, so the caller cancels the
-            // upload.
+            // A blob storage failure is recorded on the upload result, so the caller cancels the
+            // upload; any other failure is thrown as HandleException decides.
             try
             {
                 await UploadBlobsCheck(uploadSet).ConfigureAwait(false);
