@@ -22,7 +22,6 @@ namespace Tekla.DataSharing.BlobStorageFacade
     public enum BlobStorageErrorCode
     {
         Ok = 0,
-        OperationFailed,
         ConnectionTimeout,
         InsufficientClientDiskSpace,
         InsufficientServiceDiskSpace,
