@@ -32,6 +32,9 @@ public class DataTests : IDisposable
         Assert.Equal("bridge.txt", version.FullDataPacket.OriginalFileName);
         Assert.Equal("first content".Length, version.FullDataPacket.DataContentSize);
         Assert.Null(version.DataChangePacket);
+
+        var cancelled = new Data("Model") { Name = "cancelled" };
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => facade.UploadFullDataAsync(Guid.NewGuid(), cancelled, new DataVersion(cancelled.Id, Guid.NewGuid()), false, _service.WriteFile("c.txt", "c"), cancellationToken: new CancellationToken(true)));
     }
 
     [Fact]

@@ -141,6 +141,11 @@ public class DownloadTests : IDisposable
         _contexts.Clear();
         await _facade.DownloadChangePacketContentsAsync(Guid.NewGuid(), _v1.DataId, 2, NewFolder(), _contexts.Add);
         Assert.Equal("b2", _contexts.Single().OldContentBaselines["content"]);
+
+        await _service.UploadVersionAsync(_facade, _v1.DataId, _v3.Id, "change 4", true, new SortedDictionary<string, string> { { "content", "b4" } });
+        _contexts.Clear();
+        await _facade.DownloadChangePacketContentsAsync(Guid.NewGuid(), _v1.DataId, 3, NewFolder(), _contexts.Add);
+        Assert.Equal("b4", _contexts.Single().NewContentBaselines["content"]);
     }
 
     [Fact]

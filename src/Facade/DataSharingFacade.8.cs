@@ -49,7 +49,6 @@ namespace Tekla.DataSharing.Facade
                     endUserSessionInfo.Append(Environment.NewLine + "-CompanyId  : " + CurrentUser.CompanyId);
                     endUserSessionInfo.Append(Environment.NewLine + "-CompanyName: " + CurrentUser.CompanyName);
                     endUserSessionInfo.Append(Environment.NewLine + "-CountryCode: " + CurrentUser.CountryCode);
-                    endUserSessionInfo.Append(" s");
 
                     var endUserSessionLogMessage = endUserSessionInfo.ToString();
 
@@ -142,7 +141,7 @@ namespace Tekla.DataSharing.Facade
                 // check if upload was cancelled before initiating upload
                 var cancellationToken = uploadSet.CancellationToken;
                 // This is checked before any result exists, so a cancellation here reaches the
-                // catch block while UploadResult is still unset.
+                // catch block while UploadResult is still unset and is passed on to the caller.
                 cancellationToken.ThrowIfCancellationRequested();
 
                 // Initialize result
@@ -257,7 +256,7 @@ namespace Tekla.DataSharing.Facade
                 // Cancellation reaches the caller only if the upload had not already failed. If
                 // the result is already unsuccessful, the exception is swallowed and the failure
                 // is reported through UploadResult.
-                if (uploadSet.UploadResult.Success)
+                if (uploadSet.UploadResult == null || uploadSet.UploadResult.Success)
                 {
                     throw;
                 }

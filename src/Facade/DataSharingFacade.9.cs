@@ -306,8 +306,9 @@ namespace Tekla.DataSharing.Facade
                     catch { }
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                _logWriter.WriteLogException(UserId, SessionId, resetUploadTimerId, "ResetUploadTimer", exception);
             }
         }
 

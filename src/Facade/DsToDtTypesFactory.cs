@@ -249,7 +249,7 @@ namespace Tekla.DataSharing.Facade
             {
                 return null;
             }
-            return tags as Dictionary<string, string>;
+            return tags as Dictionary<string, string> ?? new Dictionary<string, string>(tags);
         }
 
         internal static DataTransfer.ObjectType CreateObjectType(ObjectType objectType)

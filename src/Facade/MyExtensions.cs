@@ -43,7 +43,8 @@ namespace Tekla.DataSharing.Facade
         {
             if (collection == null) { throw new ArgumentNullException("collection"); }
 
-            IList<string> toSafelyRemove = collection as IList<string> ?? collection.ToList();
+            // Always a copy, so the target itself can be passed as the collection.
+            IList<string> toSafelyRemove = collection.ToList();
 
             foreach (string item in toSafelyRemove)
             {
