@@ -4,7 +4,7 @@ namespace Tekla.DataSharing.DataTransfer
     {
         public BlobStorage()
         {
-            BlobStorageType = 0;
+            BlobStorageType = DataTransfer.BlobStorageType.NotDefined;
             BlobStorageLocation = string.Empty;
         }
 

@@ -1,7 +1,6 @@
 namespace Tekla.DataSharing.DataTransfer
 {
     using System;
-    using Tekla.DataSharing.Facade;
 
     /// <summary>
     /// User
