@@ -230,19 +230,19 @@ namespace Tekla.DataSharing.Facade
                         if (_eventsPollingIntervalSeconds > 0)
                         {
                             // Stop existing events polling timer if running and start new with new interval
-                            if (_onPremiesesEventPollingTimer != null)
+                            if (_onPremisesEventPollingTimer != null)
                             {
-                                _onPremiesesEventPollingTimer.Stop();
+                                _onPremisesEventPollingTimer.Stop();
                             }
 
                             // The first poll waits one full interval, for example 30 seconds after
                             // subscribing when the interval is 30.
-                            _onPremiesesEventPollingTimer = new AwaitableTimer(
+                            _onPremisesEventPollingTimer = new AwaitableTimer(
                                     OnEventsPollingTime,  // Timer event callback method
                                     TimeSpan.FromSeconds(_eventsPollingIntervalSeconds),    // Start delay
                                     TimeSpan.FromSeconds(_eventsPollingIntervalSeconds),    // Subsequent delay
                                     OnEventsPollingException);   // Exception handler
-                            _onPremiesesEventPollingTimer.Start();
+                            _onPremisesEventPollingTimer.Start();
                             _logWriter.WriteEvent(UserId, SessionId, Guid.Empty, String.Format("On-premises events checked on each {0} seconds", _eventsPollingIntervalSeconds), LogEventLevel.Information);
                         }
                     }
@@ -333,10 +333,10 @@ namespace Tekla.DataSharing.Facade
                     _logWriter.WriteEvent(UserId, SessionId, queryOperationId, String.Format("{0}: {1:0} ms", command, StopTimer(operation).TotalMilliseconds), LogEventLevel.Information);
 
                     // Stop On-Premises events polling when unsubscribing backend events if polling timer is used
-                    if (_onPremiesesEventPollingTimer != null)
+                    if (_onPremisesEventPollingTimer != null)
                     {
-                        _onPremiesesEventPollingTimer.Stop();
-                        _onPremiesesEventPollingTimer = null;
+                        _onPremisesEventPollingTimer.Stop();
+                        _onPremisesEventPollingTimer = null;
                         // The interval is reset so that a later unsubscribe treats the next
                         // subscription as channel based unless it sets a new interval.
                         _eventsPollingIntervalSeconds = 0;

@@ -217,12 +217,12 @@ namespace Tekla.DataSharing.Facade
 
                     // The outgoing copy is built from the caller's object, and the version stamp
                     // is set on that copy rather than on the caller's data.
-                    var d = DsToDtTypesFactory.CreateData(data);
+                    var outgoingData = DsToDtTypesFactory.CreateData(data);
                     // Attach version timestamps.
-                    d.VersionTimestamp = data.VersionTimestamp ?? _sessionCache.GetVersionTimestamp(data);
+                    outgoingData.VersionTimestamp = data.VersionTimestamp ?? _sessionCache.GetVersionTimestamp(data);
 
                     // Send asynchronous query.
-                    var query = new DataQuery(command, d, correlationId)
+                    var query = new DataQuery(command, outgoingData, correlationId)
                     {                     
                         CurrentUserId = UserId,
                         ClientVersion = Version.ToString(),

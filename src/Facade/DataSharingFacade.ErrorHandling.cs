@@ -583,12 +583,12 @@ namespace Tekla.DataSharing.Facade
             return original;
         }
 
-        private DataSharingFacadeException NewDataSharingFacadeException(string message, DataSharingErrorCode errorCode, Exception innereException = null)
+        private DataSharingFacadeException NewDataSharingFacadeException(string message, DataSharingErrorCode errorCode, Exception innerException = null)
         {
             // Always throws, so every call site that looks like a statement ends the method there;
             // the declared return type lets callers write it in expression position, but it never
             // returns a value.
-            throw new DataSharingFacadeException(message, errorCode, innereException);
+            throw new DataSharingFacadeException(message, errorCode, innerException);
         }
     }
 }

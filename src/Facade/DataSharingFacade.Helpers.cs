@@ -142,13 +142,13 @@ namespace Tekla.DataSharing.Facade
         /// </summary>
         private int GetQueryTimeoutSeconds(string command)
         {
-            var defaultTimeoutSeconds = DefaultQueryTimeoutSeconds;
+            var timeoutSeconds = DefaultQueryTimeoutSeconds;
 
             if (_timeoutSecondsByCommand.ContainsKey(command))
             {
-                defaultTimeoutSeconds = _timeoutSecondsByCommand[command];
+                timeoutSeconds = _timeoutSecondsByCommand[command];
             }
-            return defaultTimeoutSeconds;
+            return timeoutSeconds;
         }
 
         private LogWriter CreateLogWriter(Guid processId)

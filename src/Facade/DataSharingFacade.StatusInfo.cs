@@ -10,15 +10,15 @@ namespace Tekla.DataSharing.Facade
     {
         public async Task<IResult> UpdateStatusInfo(string command, string statusMessage, CancellationToken cancellationToken)
         {
-            Result o = new Result();
+            Result result = new Result();
             try
             {
                 Guid queryId = Guid.NewGuid();
                 // When the facade status check fails, nothing is sent and that failed result is
                 // returned.
-                CheckFacadeStatus(o);
+                CheckFacadeStatus(result);
 
-                if (o.Success)
+                if (result.Success)
                 {
                     if (String.IsNullOrWhiteSpace(statusMessage))
                         throw new ArgumentNullException("statusMessage");
@@ -31,20 +31,20 @@ namespace Tekla.DataSharing.Facade
                     cancellationToken.ThrowIfCancellationRequested();
 
                     DsStopwatch start = StartTimer();
-                    StatusInfoQuery q = new StatusInfoQuery(command, statusMessage, queryId);
-                    q.ClientVersion = Version.ToString();
-                    q.CurrentUserId = UserId;
-                    q.ClientProcessId = ProcessId;
+                    StatusInfoQuery query = new StatusInfoQuery(command, statusMessage, queryId);
+                    query.ClientVersion = Version.ToString();
+                    query.CurrentUserId = UserId;
+                    query.ClientProcessId = ProcessId;
 
-                    IStatusInfoQueryResult qr = await SendQuery<IStatusInfoQueryResult>(q, timeoutSeconds).ConfigureAwait(false);
+                    IStatusInfoQueryResult queryResult = await SendQuery<IStatusInfoQueryResult>(query, timeoutSeconds).ConfigureAwait(false);
 
-                    if (QuerySucceeded(q, qr, o))
+                    if (QuerySucceeded(query, queryResult, result))
                     {
                         // A reply that arrives after cancellation is still turned into a
                         // cancellation failure by HandleException.
                         cancellationToken.ThrowIfCancellationRequested();
 
-                        string serviceVersion = qr.ServiceVersion;
+                        string serviceVersion = queryResult.ServiceVersion;
 
                         _logWriter.WriteEvent(UserId, SessionId, queryId, String.Format("{0} (DataSharingFacade {1}, Service {2}): {3:0} ms", command, Version, serviceVersion, StopTimer(start).TotalMilliseconds), LogEventLevel.Information);
                     }
@@ -52,9 +52,9 @@ namespace Tekla.DataSharing.Facade
             }
             catch (Exception exc)
             {
-                HandleException(command, exc, o);
+                HandleException(command, exc, result);
             }
-            return o;
+            return result;
         }
     }
 }

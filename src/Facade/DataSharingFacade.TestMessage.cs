@@ -10,15 +10,15 @@ namespace Tekla.DataSharing.Facade
     {
         public async Task<ITestResult> SendTest(string command, string testMessage, CancellationToken cancellationToken)
         {
-            TestResult o = new TestResult();
+            TestResult result = new TestResult();
             try
             {
                 Guid testId = Guid.NewGuid();
                 // When the facade status check fails, nothing is sent and that failed result is
                 // returned.
-                CheckFacadeStatus(o);
+                CheckFacadeStatus(result);
 
-                if (o.Success)
+                if (result.Success)
                 {
                     if (String.IsNullOrWhiteSpace(testMessage))
                         throw new ArgumentNullException("testMessage");
@@ -33,21 +33,21 @@ namespace Tekla.DataSharing.Facade
                     cancellationToken.ThrowIfCancellationRequested();
 
                     DsStopwatch start = StartTimer();
-                    TestQuery q = new TestQuery(command, testMessage, testId);
-                    q.ClientVersion = Version.ToString();
-                    q.CurrentUserId = UserId;
-                    q.ClientProcessId = ProcessId;
+                    TestQuery query = new TestQuery(command, testMessage, testId);
+                    query.ClientVersion = Version.ToString();
+                    query.CurrentUserId = UserId;
+                    query.ClientProcessId = ProcessId;
 
-                    ITestQueryResult qr = await SendQuery<ITestQueryResult>(q, timeoutSeconds).ConfigureAwait(false);
+                    ITestQueryResult queryResult = await SendQuery<ITestQueryResult>(query, timeoutSeconds).ConfigureAwait(false);
 
-                    if (QuerySucceeded(q, qr, o))
+                    if (QuerySucceeded(query, queryResult, result))
                     {
                         // Cancellation is checked again after the reply, so a late-cancelled call
                         // records the cancellation instead of returning the response.
                         cancellationToken.ThrowIfCancellationRequested();
 
-                        string serviceVersion = qr.ServiceVersion;
-                        o.ResponseMessage = qr.ResponseMessage;
+                        string serviceVersion = queryResult.ServiceVersion;
+                        result.ResponseMessage = queryResult.ResponseMessage;
 
                         _logWriter.WriteEvent(UserId, SessionId, testId, String.Format("{0} (DataSharingFacade {1}, Service {2}): {3:0} ms", command, Version, serviceVersion, StopTimer(start).TotalMilliseconds), LogEventLevel.Information);
                     }
@@ -55,9 +55,9 @@ namespace Tekla.DataSharing.Facade
             }
             catch (Exception exc)
             {
-                HandleException(command, exc, o);
+                HandleException(command, exc, result);
             }
-            return o;
+            return result;
         }
     }
 }

@@ -126,25 +126,25 @@ namespace Tekla.DataSharing.Facade
 
                 // A missing or non-numeric BytesLoaded becomes 0, so the download goes on with a
                 // zero byte count instead of failing.
-                string bytesloadedResult = queryResult.Parameters.ContainsKey("BytesLoaded") ? queryResult.Parameters["BytesLoaded"] : "0";
+                string bytesLoadedResult = queryResult.Parameters.ContainsKey("BytesLoaded") ? queryResult.Parameters["BytesLoaded"] : "0";
                 long bytesLoaded;
-                if (!Int64.TryParse(bytesloadedResult, out bytesLoaded))
+                if (!Int64.TryParse(bytesLoadedResult, out bytesLoaded))
                 {
                     bytesLoaded = 0;
                 }
 
-                downloadSet.Bytesloaded = bytesLoaded;
-                downloadSet.DatapacketIds = queryResult.Parameters.ContainsKey("DataPacketIds") ? queryResult.Parameters["DataPacketIds"] : string.Empty;
+                downloadSet.BytesLoaded = bytesLoaded;
+                downloadSet.DataPacketIds = queryResult.Parameters.ContainsKey("DataPacketIds") ? queryResult.Parameters["DataPacketIds"] : string.Empty;
                 downloadSet.DataPacketTypes = queryResult.Parameters.ContainsKey("DataPacketTypes") ? queryResult.Parameters["DataPacketTypes"] : string.Empty;
                 
                 // Same fallback for the packet count: absent or unparseable gives 0.
-                string datapacketCountResult = queryResult.Parameters.ContainsKey("DataPacketCount") ? queryResult.Parameters["DataPacketCount"] : "0";
-                int dataacketCount;
-                if (!Int32.TryParse(datapacketCountResult, out dataacketCount))
+                string dataPacketCountResult = queryResult.Parameters.ContainsKey("DataPacketCount") ? queryResult.Parameters["DataPacketCount"] : "0";
+                int dataPacketCount;
+                if (!Int32.TryParse(dataPacketCountResult, out dataPacketCount))
                 {
-                    dataacketCount = 0;
+                    dataPacketCount = 0;
                 }
-                downloadSet.DataPacketCount = dataacketCount;
+                downloadSet.DataPacketCount = dataPacketCount;
 
                 _logWriter.WriteEvent(downloadSet.UserId, SessionId, requestMessageId, String.Format("{0}, DownloadId {1}: {2:0} ms", queryName, downloadSet.DownloadId, StopTimer(downloadTimer).TotalMilliseconds), LogEventLevel.Information);
 
@@ -219,9 +219,9 @@ namespace Tekla.DataSharing.Facade
 
             // Pass transfer statistics to acknowledge receiving all packets. For load balancing statistics
             query.Parameters.Add("OperationDurationTicks", downloadSet.TransferTimer.ElapsedTicks.ToString());
-            query.Parameters.Add("BytesLoaded", downloadSet.Bytesloaded.ToString());
+            query.Parameters.Add("BytesLoaded", downloadSet.BytesLoaded.ToString());
 
-            query.Parameters.Add("DataPacketIds", downloadSet.DatapacketIds);
+            query.Parameters.Add("DataPacketIds", downloadSet.DataPacketIds);
             query.Parameters.Add("DataPacketTypes", downloadSet.DataPacketTypes);
             query.Parameters.Add("DataPacketCount", downloadSet.DataPacketCount.ToString());
 

@@ -30,7 +30,7 @@ namespace Tekla.DataSharing.Facade
         private Guid _eventSubscriptionDataId;
         private string _currentDataEventChannelName = string.Empty;
         private int _eventsPollingIntervalSeconds;
-        private AwaitableTimer _onPremiesesEventPollingTimer;
+        private AwaitableTimer _onPremisesEventPollingTimer;
 
         /// <summary>
         /// Creates a facade that talks to the data sharing service at the given address with the
@@ -77,10 +77,10 @@ namespace Tekla.DataSharing.Facade
 
         public void Dispose()
         {
-            if (_onPremiesesEventPollingTimer != null)
+            if (_onPremisesEventPollingTimer != null)
             {
-                _onPremiesesEventPollingTimer.Stop();
-                _onPremiesesEventPollingTimer = null;
+                _onPremisesEventPollingTimer.Stop();
+                _onPremisesEventPollingTimer = null;
             }
             _sessionCache.Dispose();
             _disposed = true;

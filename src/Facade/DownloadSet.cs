@@ -42,7 +42,7 @@ namespace Tekla.DataSharing.Facade
         private DownloadResult _downloadResult;
         /// <summary>
         /// A long is not atomic in a 32-bit process, so the lock prevents torn reads. Adding to
-        /// Bytesloaded is still two separately locked steps, so concurrent adders must lock Sync
+        /// BytesLoaded is still two separately locked steps, so concurrent adders must lock Sync
         /// themselves.
         /// </summary>
         private long _bytesLoaded;
@@ -306,7 +306,7 @@ namespace Tekla.DataSharing.Facade
         /// <summary>
         /// Gets or sets the bytes loaded.
         /// </summary>
-        public long Bytesloaded
+        public long BytesLoaded
         {
             get 
             {
@@ -369,7 +369,7 @@ namespace Tekla.DataSharing.Facade
         /// <summary>
         /// Gets or sets the DataPacket Ids.
         /// </summary>
-        public string DatapacketIds
+        public string DataPacketIds
         {
             get
             {

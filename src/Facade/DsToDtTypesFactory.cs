@@ -222,7 +222,7 @@ namespace Tekla.DataSharing.Facade
             DataTransfer.Data data = CreateData(uploadPacket.Data);
             Dictionary<string, string> dataTags = CreateTags(uploadPacket.DataTags);
 
-            DataTransfer.DataVersion datadataVersion = CreateDataVersion(uploadPacket.DataVersion);
+            DataTransfer.DataVersion dataVersion = CreateDataVersion(uploadPacket.DataVersion);
             Guid previousDataVersionId = uploadPacket.PreviousDataVersionId;
             Dictionary<string, string> dataVersionTags = CreateTags(uploadPacket.DataVersionTags);
 
@@ -234,7 +234,7 @@ namespace Tekla.DataSharing.Facade
                 UploadId = uploadPacket.UploadId,
                 Data = data,
                 DataTags = dataTags,
-                DataVersion = datadataVersion,
+                DataVersion = dataVersion,
                 PreviousDataVersionId = previousDataVersionId,
                 DataVersionTags = dataVersionTags,
                 DataPacket = dataPacket,

@@ -339,18 +339,18 @@ namespace Tekla.DataSharing.Facade
             {
                 throw new ArgumentException("LatestDataVersionNumber is not defined.");
             }
-            DateTime firstUploadTImeUtc = new DateTime(uploadInfo.FirstUploadTimeUtcTicks);
-            firstUploadTImeUtc = DateTime.SpecifyKind(firstUploadTImeUtc, DateTimeKind.Utc);
-            DateTime latestUploadTime = new DateTime(uploadInfo.LatestUploadTimeUtcTicks);
-            latestUploadTime = DateTime.SpecifyKind(latestUploadTime, DateTimeKind.Utc);
+            DateTime firstUploadTimeUtc = new DateTime(uploadInfo.FirstUploadTimeUtcTicks);
+            firstUploadTimeUtc = DateTime.SpecifyKind(firstUploadTimeUtc, DateTimeKind.Utc);
+            DateTime latestUploadTimeUtc = new DateTime(uploadInfo.LatestUploadTimeUtcTicks);
+            latestUploadTimeUtc = DateTime.SpecifyKind(latestUploadTimeUtc, DateTimeKind.Utc);
 
             return new UploadInfo
             {
                 Id = uploadInfo.Id,
                 DataId = uploadInfo.DataId,
                 UserId = uploadInfo.UserId,
-                FirstUploadTimeUtc = firstUploadTImeUtc,
-                LatestUploadTimeUtc = latestUploadTime,
+                FirstUploadTimeUtc = firstUploadTimeUtc,
+                LatestUploadTimeUtc = latestUploadTimeUtc,
                 LatestDataVersionId = uploadInfo.LatestDataVersionId,
                 LatestDataVersionNumber = uploadInfo.LatestDataVersionNumber
             };

@@ -40,13 +40,13 @@ namespace Tekla.DataSharing.Facade
 
         DownloadResult DownloadResult { get; set; }
 
-        long Bytesloaded { get; set; }
+        long BytesLoaded { get; set; }
 
         int DataPacketCount { get; set; }
 
         string DataPacketTypes { get; set; }
 
-        string DatapacketIds { get; set; }
+        string DataPacketIds { get; set; }
         #endregion
     }
 }

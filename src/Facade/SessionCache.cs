@@ -90,12 +90,12 @@ internal sealed class SessionCache : IDisposable
 
     // Each element is cast to Data; an IData of another type throws InvalidCastException partway,
     // leaving earlier entries updated.
-    foreach (Data dt in dataList)
+    foreach (Data data in dataList)
     {
-      Data tempData = dt;
+      Data tempData = data;
       _versionTimestampsByDataId.AddOrUpdate(
-          dt.Id,
-          dt.VersionTimestamp,
+          data.Id,
+          data.VersionTimestamp,
           (k, v) => tempData.VersionTimestamp);
     }
   }

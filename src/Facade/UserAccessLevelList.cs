@@ -15,10 +15,10 @@ namespace Tekla.DataSharing.Facade
     {
       // Adds after existing entries without clearing or deduplicating; appending one result twice
       // lists each level twice.
-      foreach (Tekla.DataSharing.DataTransfer.UserAccessLevel ual in queryResult.UserAccessLevelList)
+      foreach (Tekla.DataSharing.DataTransfer.UserAccessLevel userAccessLevel in queryResult.UserAccessLevelList)
       {
         // Order follows the query result.
-        Add(DtToDsTypesFactory.CreateUserAccessLevel(ual, queryResult.Users));
+        Add(DtToDsTypesFactory.CreateUserAccessLevel(userAccessLevel, queryResult.Users));
       }
     }
   }
