@@ -17,7 +17,7 @@ namespace Tekla.DataSharing.Facade
       var percentage = 0.0;
       if (full != 0)
       {
-        percentage = Math.Round(100.0 * (double)value / (double)full);
+        percentage = Math.Round(100.0 * value / full);
       }
 
       return percentage;
@@ -142,7 +142,7 @@ namespace Tekla.DataSharing.Facade
       var currentSessionTimerTicks = ((SessionTimer == null) ? 0 : SessionTimer.ElapsedTicks);
       query.Parameters.Add("SessionTimerTicks", currentSessionTimerTicks.ToString());
 
-      return await SendAsync<T>((IMessage)query, timeoutSeconds).ConfigureAwait(false);
+      return await SendAsync<T>(query, timeoutSeconds).ConfigureAwait(false);
     }
 
     public async Task<T> SendListQuery<T>(IListQuery query, int timeoutSeconds, CancellationToken cancellationToken)
@@ -163,7 +163,7 @@ namespace Tekla.DataSharing.Facade
       // object. Cancellation is not passed on to the send itself.
       cancellationToken.ThrowIfCancellationRequested();
 
-      return await SendAsync<T>((IMessage)query, timeoutSeconds).ConfigureAwait(false);
+      return await SendAsync<T>(query, timeoutSeconds).ConfigureAwait(false);
     }
   }
 }

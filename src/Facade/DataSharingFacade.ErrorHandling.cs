@@ -88,7 +88,7 @@ namespace Tekla.DataSharing.Facade
             {
                 var statusMessage = new StringBuilder();
                 statusMessage.Append("BlobUploadProgress ");
-                statusMessage.Append(((ProgressChangedEventArgs)progressInfo).ProgressPercentage);
+                statusMessage.Append(progressInfo.ProgressPercentage);
                 statusMessage.Append("%, UploadId ");
                 statusMessage.Append(progressInfo.TransferId);
                 statusMessage.Append(", BlobId ");
@@ -132,7 +132,7 @@ namespace Tekla.DataSharing.Facade
             {
                 var statusMessage = new StringBuilder();
                 statusMessage.Append("BlobDownloadProgress ");
-                statusMessage.Append(((ProgressChangedEventArgs)progressInfo).ProgressPercentage);
+                statusMessage.Append(progressInfo.ProgressPercentage);
                 statusMessage.Append("%, DownloadId ");
                 statusMessage.Append(progressInfo.TransferId);
                 statusMessage.Append(", BlobId ");
@@ -218,7 +218,6 @@ namespace Tekla.DataSharing.Facade
             // Unwraps an AggregateException, such as one from Task.Wait, so the type tests below
             // see the real failure.
             var originalException = GetOriginalException(exception);
-            var originalExceptionName = originalException.GetType().Name;
 
             try
             {
@@ -310,8 +309,7 @@ namespace Tekla.DataSharing.Facade
 
         private string CreateResultErrorMessage(DataTransfer.IQueryResult queryResult)
         {
-            var errorMessage = queryResult.ErrorResult.ErrorMessage;
-            return errorMessage;
+            return queryResult.ErrorResult.ErrorMessage;
         }
 
         /// <summary>
@@ -353,8 +351,7 @@ namespace Tekla.DataSharing.Facade
         /// </summary>
         private ResultErrorCode CreateResultErrorCode(string command, BlobStorageException ex)
         {
-            var resultCode = ex.ErrorCode;
-            switch (resultCode)
+            switch (ex.ErrorCode)
             {
                 case BlobStorageErrorCode.Ok:
                     {

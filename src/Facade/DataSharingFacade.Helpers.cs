@@ -153,8 +153,7 @@ namespace Tekla.DataSharing.Facade
 
         private LogWriter CreateLogWriter(Guid processId)
         {
-            var result = new LogWriter(processId);
-            return result;
+            return new LogWriter(processId);
         }
 
         private string GetFormattedSessionLength(TimeSpan sessionLength)
@@ -170,14 +169,12 @@ namespace Tekla.DataSharing.Facade
 
         private static DsStopwatch StartTimer()
         {
-            var result = DsStopwatch.StartNew();
-            return result;
+            return DsStopwatch.StartNew();
         }
 
         private static TimeSpan StopTimer(DsStopwatch timer)
         {
-            var result = timer.Elapsed;
-            return result;
+            return timer.Elapsed;
         }
 
         private string CalculateMd5Checksum(FileInfo blobFile, Guid requestMessageId)

@@ -76,8 +76,7 @@ namespace Tekla.DataSharing.Facade
                     using (FileStream fileStream = new FileStream(inputPath, FileMode.Open, FileAccess.Read))
                     {
                         uploadSet.CombinedBlobSize += fileStream.Length;
-                        Guid uploadingids = dataPacket.Id;
-                        uploadSet.BlobUpload = new BlobUpload(Sync, uploadingids, uploadId)
+                        uploadSet.BlobUpload = new BlobUpload(Sync, dataPacket.Id, uploadId)
                         {
                             Data = data as Data,
                             DataVersion = dataVersion as DataVersion,

@@ -66,10 +66,9 @@ namespace Tekla.DataSharing.Facade
                     using (FileStream fileStream = new FileStream(inputPath, FileMode.Open, FileAccess.Read))
                     {
                         uploadSet.CombinedBlobSize += fileStream.Length;
-                        Guid uploadingId = dataPacket.Id;
                         // Only the packet, stream and size are set; no data, version or blob
                         // storage is attached, unlike the other upload methods.
-                        uploadSet.BlobUpload = new BlobUpload(Sync, uploadingId, uploadId)
+                        uploadSet.BlobUpload = new BlobUpload(Sync, dataPacket.Id, uploadId)
                         {
                             DataPacket = dataPacket,
                             InputStream = fileStream,

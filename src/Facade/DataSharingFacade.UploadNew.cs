@@ -79,10 +79,9 @@ namespace Tekla.DataSharing.Facade
                     using (FileStream fileStream = new FileStream(inputPath, FileMode.Open, FileAccess.Read))
                     {
                         uploadSet.CombinedBlobSize += fileStream.Length;
-                        Guid uploadingId = dataPacket.Id;
                         // No BlobStorage is set here, unlike UploadFull, where it is taken from
                         // the data object.
-                        uploadSet.BlobUpload = new BlobUpload(Sync, uploadingId, uploadId)
+                        uploadSet.BlobUpload = new BlobUpload(Sync, dataPacket.Id, uploadId)
                                                {
                                                    DataVersion = dataVersion as DataVersion,
                                                    PreviousDataVersionId = previousDataVersionId,
@@ -168,8 +167,7 @@ namespace Tekla.DataSharing.Facade
                     using (FileStream fileStream = new FileStream(inputPath, FileMode.Open, FileAccess.Read))
                     {
                         uploadSet.CombinedBlobSize += fileStream.Length;
-                        Guid uploadingId = dataPacket.Id;
-                        uploadSet.BlobUpload = new BlobUpload(Sync, uploadingId, uploadId)
+                        uploadSet.BlobUpload = new BlobUpload(Sync, dataPacket.Id, uploadId)
                                                {
                                                    DataVersion = dataVersion as DataVersion,
                                                    PreviousDataVersionId = previousDataVersionId,

@@ -92,11 +92,10 @@ internal sealed class SessionCache : IDisposable
     // leaving earlier entries updated.
     foreach (Data data in dataList)
     {
-      Data tempData = data;
       _versionTimestampsByDataId.AddOrUpdate(
           data.Id,
           data.VersionTimestamp,
-          (k, v) => tempData.VersionTimestamp);
+          (k, v) => data.VersionTimestamp);
     }
   }
 
