@@ -37,7 +37,7 @@ namespace Tekla.DataSharing.Facade
 
         var commandId = Guid.NewGuid();
         int timeoutSeconds = GetQueryTimeoutSeconds("BeginUserSession");
-        _logWriter.WriteEvent(UserId, SessionId, commandId, $"{"BeginUserSession"}{Environment.NewLine}{clientInfo}, {domainInfo}, waiting for reply {timeoutSeconds} s", LogEventLevel.Information);
+        _logWriter.WriteEvent(UserId, SessionId, commandId, $"BeginUserSession{Environment.NewLine}{clientInfo}, {domainInfo}, waiting for reply {timeoutSeconds} s", LogEventLevel.Information);
 
         var stopWatch = StartTimer();
 
@@ -122,7 +122,7 @@ namespace Tekla.DataSharing.Facade
           result.User = CurrentUser;
           _logWriter.WriteEvent(
             UserId, SessionId, commandId,
-            $"{"StartUserSession"} (DataSharingFacade {Version}, Service {serviceInfo}): {StopTimer(stopWatch).TotalMilliseconds:0} ms",
+            $"StartUserSession (DataSharingFacade {Version}, Service {serviceInfo}): {StopTimer(stopWatch).TotalMilliseconds:0} ms",
             LogEventLevel.Information);
         }
       }
@@ -141,7 +141,7 @@ namespace Tekla.DataSharing.Facade
     public async Task<IResult> CloseUserSession()
     {
       var commandId = Guid.NewGuid();
-      _logWriter.WriteEvent(UserId, SessionId, commandId, $"{"CloseUserSession"}...", LogEventLevel.Information);
+      _logWriter.WriteEvent(UserId, SessionId, commandId, "CloseUserSession...", LogEventLevel.Information);
 
       var result = new Result();
       var timer = StartTimer();
@@ -164,7 +164,7 @@ namespace Tekla.DataSharing.Facade
       }
 
       // Logged on both success and failure paths, after the catch.
-      _logWriter.WriteEvent(UserId, SessionId, commandId, $"{"CloseUserSession"}: {StopTimer(timer).TotalMilliseconds:0} ms", LogEventLevel.Information);
+      _logWriter.WriteEvent(UserId, SessionId, commandId, $"CloseUserSession: {StopTimer(timer).TotalMilliseconds:0} ms", LogEventLevel.Information);
 
       return result;
     }
