@@ -406,13 +406,13 @@ namespace Tekla.DataSharing.Facade
         {
             switch (result.ErrorResult.ErrorCode)
             {
-                case 1:
+                case (int)ServiceErrorCode.OperationFailed:
                     break;
-                case 2: //ObjectDoesNotExist
+                case (int)ServiceErrorCode.ObjectNotExists: //ObjectDoesNotExist
                     {
                         return ResultErrorCode.ObjectNotExists;
                     }
-                case 3: //InconsistentData
+                case (int)ServiceErrorCode.ClientVersionCheckFailed: //InconsistentData
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.ClientVersionCheckFailed);
                     break;
                 case 4:
@@ -423,136 +423,136 @@ namespace Tekla.DataSharing.Facade
                 case 9:
                 case 10:
                     break;
-                case 11: //AuthenticationFailed
+                case (int)ServiceErrorCode.AuthenticationFailed: //AuthenticationFailed
                     {
                         return ResultErrorCode.AuthenticationFailed;
                     }
-                case 12: //UserProfileDoesNotExist
+                case (int)ServiceErrorCode.UserProfileNotExists: //UserProfileDoesNotExist
                     {
                         return ResultErrorCode.UserProfileNotExists;
                     }
-                case 13: //EmailIsReservedByAnotherUser
+                case (int)ServiceErrorCode.EmailAddressIsReserved: //EmailIsReservedByAnotherUser
                     {
                         return ResultErrorCode.EmailAddressIsReserved;
                     }
-                case 14: //EmailIsNotValid
+                case (int)ServiceErrorCode.EmailAddressIsNotValid: //EmailIsNotValid
                     {
                         return ResultErrorCode.EmailAddressIsNotValid;
                     }
-                case 15: //AuthenticationTokenExpired
+                case (int)ServiceErrorCode.AuthenticationTokenExpired: //AuthenticationTokenExpired
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.AuthenticationTokenExpired);
                     break;
-                case 100: //UserNotAuthorizedForOperation
+                case (int)ServiceErrorCode.AuthorizationFailed: //UserNotAuthorizedForOperation
                     {
                         return ResultErrorCode.NotAuthorized;
                     }
-                case 200: //UploadAccessTimeExpired
+                case (int)ServiceErrorCode.SharingRuleConflict: //UploadAccessTimeExpired
                     {
                         return ResultErrorCode.SharingRuleConflict;
                     }
                 case 201: //UploadTimeExpired
                     break;
-                case 202: //DataIdReservedByAnotherUser
+                case (int)ServiceErrorCode.DataIdIsReserved: //DataIdReservedByAnotherUser
                     {
                         return ResultErrorCode.DataIdIsReserved;
                     }
-                case 203: //DataVersionIdReservedByAnotherUser
+                case (int)ServiceErrorCode.DataVersionIdIsReserved: //DataVersionIdReservedByAnotherUser
                     {
                         return ResultErrorCode.DataVersionIdIsReserved;
                     }
-                case 204: //TheFullDataPacketAlreadyExists
+                case (int)ServiceErrorCode.FullDataPacketAlreadyExists: //TheFullDataPacketAlreadyExists
                     {
                         return ResultErrorCode.FullDataPacketAlreadyExists;
                     }
-                case 205: //ADataChangePacketAlreadyExists
+                case (int)ServiceErrorCode.DataChangePacketAlreadyExists: //ADataChangePacketAlreadyExists
                     {
                         return ResultErrorCode.DataChangePacketAlreadyExists;
                     }
-                case 206: //UploadTimerExpired
+                case (int)ServiceErrorCode.UploadTimerExpired: //UploadTimerExpired
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.UploadTimerExpired);
                     break;
                 case 207: //ContentNameIsNotValid
                 case 208: //InvalidBlobName
                     break;
-                case 209: //EmailIsNotAssociatedWithCompanyId
+                case (int)ServiceErrorCode.CompanyIdRequired: //EmailIsNotAssociatedWithCompanyId
                     {
                         return ResultErrorCode.CompanyIdRequired;
                     }
-                case 300: //TotalValueOfFileConsistencyCheckErrorsExceedMaximum
+                case (int)ServiceErrorCode.ConcurrencyCheckFailed: //TotalValueOfFileConsistencyCheckErrorsExceedMaximum
                     {
                         return ResultErrorCode.ConcurrencyCheckFailed;
                     }
-                case 301: //TotalValueOfPropertiesUpdatedByAnotherUserExceedMaximum
+                case (int)ServiceErrorCode.ConcurrentPropertyUpdate: //TotalValueOfPropertiesUpdatedByAnotherUserExceedMaximum
                     {
                         return ResultErrorCode.ConcurrentPropertyUpdate;
                     }
-                case 302: //TotalValueOfFileVersionConflictErrorsExceedMaximum
+                case (int)ServiceErrorCode.PreviousVersionCheckFailed: //TotalValueOfFileVersionConflictErrorsExceedMaximum
                     {
                         return ResultErrorCode.PreviousVersionCheckFailed;
                     }
-                case 303: //TotalValueOfFilesLockedByAnotherProcessExceedMaximum
+                case (int)ServiceErrorCode.DataIsLockedByAnotherProcess: //TotalValueOfFilesLockedByAnotherProcessExceedMaximum
                     {
                         return ResultErrorCode.DataIsLockedByAnotherProcess;
                     }
-                case 600: //NullOrEmptyCompanyId
+                case (int)ServiceErrorCode.ArgumentError: //NullOrEmptyCompanyId
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.ArgumentError);
                     break;
-                case 601: //UploadValueRequired
+                case (int)ServiceErrorCode.ArgumentValueRequired: //UploadValueRequired
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.ArgumentValueRequired);
                     break;
-                case 602: //MaximumLengthOfStringPropertyIsExceeded
+                case (int)ServiceErrorCode.MaxStringLengthExceeded: //MaximumLengthOfStringPropertyIsExceeded
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.MaxStringLengthExceeded);
                     break;
-                case 603: //MaximumLengthOfDataNameIsExceeded
+                case (int)ServiceErrorCode.MaxNameLengthExceeded: //MaximumLengthOfDataNameIsExceeded
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.MaxNameLengthExceeded);
                     break;
-                case 604: //MaximumLengthOfStringDescriptionIsExceeded
+                case (int)ServiceErrorCode.MaxDescriptionLengthExceeded: //MaximumLengthOfStringDescriptionIsExceeded
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.MaxDescriptionLengthExceeded);
                     break;
-                case 605: //MaximumLengthOfStringDataTypeIsExceeded
+                case (int)ServiceErrorCode.MaxDataTypeLengthExceeded: //MaximumLengthOfStringDataTypeIsExceeded
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.MaxDataTypeLengthExceeded);
                     break;
-                case 606: //MaximumLengthOfTagKeyIsExceeded
+                case (int)ServiceErrorCode.MaxTagKeyLengthExceeded: //MaximumLengthOfTagKeyIsExceeded
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.MaxTagKeyLengthExceeded);
                     break;
-                case 607: //MaximumLengthOfTagValueIsExceeded
+                case (int)ServiceErrorCode.MaxTagValueLengthExceeded: //MaximumLengthOfTagValueIsExceeded
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.MaxTagValueLengthExceeded);
                     break;
-                case 608: //MaximumNumberOfTagsExceeded
+                case (int)ServiceErrorCode.MaxTagsCountExceeded: //MaximumNumberOfTagsExceeded
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.MaxTagsCountExceeded);
                     break;
-                case 609: //MaximumValueOfTakeIsExceedMaxTakeCount
+                case (int)ServiceErrorCode.MaxPagingTakeCountExceeded: //MaximumValueOfTakeIsExceedMaxTakeCount
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.MaxPagingTakeCountExceeded);
                     break;
-                case 610: //MaximumValueOfFileNameIsExceedMaxFileNameLength
+                case (int)ServiceErrorCode.MaxFileNameLengthExceeded: //MaximumValueOfFileNameIsExceedMaxFileNameLength
                     this.NewDataSharingFacadeException(result.ErrorResult.ErrorMessage, DataSharingErrorCode.MaxFileNameLengthExceeded);
                     break;
 
-                case 500: //ContentBaselineValidationCheckFailed
+                case (int)ServiceErrorCode.ContentCheckFailed: //ContentBaselineValidationCheckFailed
                     {
                         return ResultErrorCode.ContentCheckFailed;
                     }
-                case 503: //ContentBaselineValueValidationCheckFailed
+                case (int)ServiceErrorCode.ContentBaselineValueCheckFailed: //ContentBaselineValueValidationCheckFailed
                     {
                         return ResultErrorCode.ContentBaselineValueCheckFailed;
                     }
-                case 501: //ContentBaselineRequiredKeyNotFound
+                case (int)ServiceErrorCode.RequiredContentBaselineKeyNotFound: //ContentBaselineRequiredKeyNotFound
                     {
                         return ResultErrorCode.RequiredContentBaselineKeyNotFound;
                     }
-                case 502: //ContentBaselineKeyNotFound
+                case (int)ServiceErrorCode.UnknownContentBaselineKeyFound: //ContentBaselineKeyNotFound
                     {
                         return ResultErrorCode.UnknownContentBaselineKeyFound;
                     }
-                case 504: //MaximumNumberOfContentBaselineKeysIsExceeded
+                case (int)ServiceErrorCode.ContentBaselineMaxKeyCountExceeded: //MaximumNumberOfContentBaselineKeysIsExceeded
                     {
                         return ResultErrorCode.ContentBaselineMaxKeyCountExceeded;
                     }
-                case 505: //MaximumKeyLengthOfContentBaselineIsExceeded
+                case (int)ServiceErrorCode.ContentBaselineMaxKeyLengthExceeded: //MaximumKeyLengthOfContentBaselineIsExceeded
                     {
                         return ResultErrorCode.ContentBaselineMaxKeyLengthExceeded;
                     }
-                case 506: //MaximumValueLengthOfContentBaselineIsExceeded
+                case (int)ServiceErrorCode.ContentBaselineMaxValueLengthExceeded: //MaximumValueLengthOfContentBaselineIsExceeded
                     {
                         return ResultErrorCode.ContentBaselineMaxValueLengthExceeded;
                     }

@@ -268,7 +268,7 @@ namespace Tekla.DataSharing.Facade
             }
             // A BlobStorageType of 0 means no alternative storage and sends null. Other values
             // pass through as their integer.
-            if ((int)blobStorage.BlobStorageType == 0)
+            if (blobStorage.BlobStorageType == BlobStorageType.NotDefined)
             {
                 return null;
             }
