@@ -45,7 +45,7 @@ namespace Tekla.DataSharing.Facade
               _logWriter.WriteDelimiter(UserId, SessionId, "OnDataEventChannelMessage");
               _logWriter.WriteEvent(UserId, SessionId, message.Id, $"OnDataEventChannelMessage: {nameof(Tekla.DataSharing.DataTransfer.DataVersionNotification)} received on channel {channelName}", LogEventLevel.Information);
 
-              OnDataVersionNotification(message.Id, DtToDsTypesFactory.CreateDataVersionNotification(dtNotification as Tekla.DataSharing.DataTransfer.DataVersionNotification));
+              OnDataVersionNotification(message.Id, notification);
             }
           }
         }
