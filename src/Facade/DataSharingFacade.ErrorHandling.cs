@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel; //BackgroundWorker
 using System.Linq; //IEnumerable .Select extension
 using System.Security.Authentication;
 using System.Text;
